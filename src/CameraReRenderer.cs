@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CameraReRenderer : MonoBehaviour 
+{
+	protected void OnEnable () 
+	{
+        transform.camera.Render();
+	}
+}

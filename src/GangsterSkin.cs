@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class GangsterSkin : SkinBase
+{
+    #region Private Methods
+    protected override void ApplySkinExtra()
+    {
+    }
+
+    protected override void ApplySkinExtra(GameObject phero, GameObject madu, bool skinDisplayOnly)
+    {
+    }
+    protected override void RemoveSkinExtra()
+    {
+    }
+
+    protected override void RemoveSkinExtra(bool skinDisplayOnly)
+    {
+    }
+    #endregion
+}

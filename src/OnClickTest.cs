@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class OnClickTest : MonoBehaviour
+{
+	protected void OnClick ()
+	{
+		Debug.Log ("Clicked");
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ParticleFrontRenderer : MonoBehaviour 
+{
+	protected void OnEnable () 
+	{
+		transform.particleSystem.renderer.sortingLayerName = "UIFrontRender";
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SettingsButton : MonoBehaviour
+{
+	protected void OnClick()
+	{
+		GameManager.Instance.UIContoller.ShowSettings();
+	}
+}
