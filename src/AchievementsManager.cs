@@ -1,9 +1,6 @@
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using System.Collections.Generic;
-using Parse;
 using System;
-using GooglePlayGames.BasicApi;
 
 public class AchievementsManager 
 {
@@ -346,7 +343,7 @@ public class AchievementsManager
 		return Achievement.None;
 	}	
 
-	public void IncrementAchievement(Achievement achievement, System.Action<Achievement, AchievementState> onDone)
+	public void IncrementAchievement(Achievement achievement, System.Action<Achievement, AchievementState> onDone = null)
 	{
 		IncrementAchievement(achievement, 1, onDone);
 	}

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using TouchScript.Gestures;
-using TouchScript.Gestures.Simple;
-using UnityEngine.EventSystems;
 
 public class ActionManager : MonoBehaviour
 {

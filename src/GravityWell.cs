@@ -17,7 +17,7 @@ public class GravityWell : ActivatableObject
     private Vector3 _localUp;
 
     private ParticleSystem _wellParticles;
-    private SoundEffectsManager _soundEffectsMan;
+    private SoundEffectManager _soundEffectsMan;
 
     public override void Activate()
     {
@@ -65,7 +65,7 @@ public class GravityWell : ActivatableObject
         _trans = transform;
         _localUp = _trans.TransformDirection(Vector3.up);
         _wellParticles = GetComponentInChildren<ParticleSystem>();
-        _soundEffectsMan = GetComponent<SoundEffectsManager>();
+        _soundEffectsMan = GetComponent<SoundEffectManager>();
     }
 
     protected void OnEnable()

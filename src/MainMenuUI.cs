@@ -133,7 +133,7 @@ public class MainMenuUI : MonoBehaviour
 			return;
 		}
 		
-		if(GameManager.Instance.CurrentMenu == GameManager.Menu.Loading)
+		if(GameManager.Instance.CurrentMenu == GameManager.MenuLoader.MainMenu)
 			_worldMap.SetActive(false);
 		else
 			_worldMap.SetActive(true);

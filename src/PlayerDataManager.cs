@@ -213,7 +213,7 @@ public class PlayerDataManager
         {
             // Find if Achievement is not in localData
             AchievementsManager.Achievement ach = achievement;
-            if (localPlayerClaimedAchievements.Find(a => a == ach) == AchievementsManager.Achievement.NONE)
+            if (localPlayerClaimedAchievements.Find(a => a == ach) == AchievementsManager.Achievement.None)
             {
                 // Add found achievement and merge to local
                 Debug.Log("Adding Achievement from cloud: " + ach.ToString());
@@ -225,7 +225,7 @@ public class PlayerDataManager
         {
             // Find if Achievement is not in cloudData
             AchievementsManager.Achievement ach = achievement;
-            if (cloudPlayerClaimedAchievements.Find(a => a == ach) == AchievementsManager.Achievement.NONE)
+            if (cloudPlayerClaimedAchievements.Find(a => a == ach) == AchievementsManager.Achievement.None)
             {
                 // Add found achievement and merge to cloudData
                 Debug.Log("Adding Achievement from local: " + ach.ToString());

@@ -26,7 +26,7 @@ public class UIController : MonoBehaviour {
     private Transform _activityIndicatorInstance;
     private Vector3 _uiSize = new Vector3(0.85f, 0.85f, 0.85f);
 	
-	public void ShowDialog(string titleText, string bodyText, string okButtonText, string cancelButtonText, bool pauseGame, Action onOkPress, Action onCancelPress)
+	public void ShowDialog(string titleText, string bodyText, string okButtonText, string cancelButtonText = "", bool pauseGame = false, Action onOkPress = null, Action onCancelPress = null)
 	{
         GameObject dialogGameObject = Instantiate(_dialogBoxPrefab) as GameObject;
 		Transform dialogBox = dialogGameObject.transform;

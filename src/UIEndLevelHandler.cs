@@ -94,7 +94,7 @@ public class UIEndLevelHandler : MonoBehaviour
         
 		DataManager.Instance.SaveAll();
 		
-        if(GameManager.Instance.LevelSequence.NextLevel.Level == LevelID.HubWorld)
+        if(GameManager.Instance.LevelSequence.NextLevel.Level == LevelSequence.Levels.HubWorld)
         {
             GameManager.Instance.CurrentMenu = GameManager.MenuLoader.WorldMap;
             GameManager.Instance.LevelSequence.LoadMainMenu();

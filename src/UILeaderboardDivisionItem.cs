@@ -14,7 +14,7 @@ public class UILeaderboardDivisionItem : MonoBehaviour
 		_divisionIcon.spriteName = string.Format("LeaderboardDivision{0}", _division);
 		_divisionName.text = DataManager.Instance.Leaderboard.ConvertDivisionToString(_division);
 		LeaderboardDataManager.DivisionLimits limits = DataManager.Instance.Leaderboard.GetDivisionLimits(_division);
-		if (_division == LeaderboardDataManager.LeaderboardDivisions.Deity)
+		if (_division == LeaderboardDataManager.LeaderboardDivisions.Gold1)
 			limits.UpperLimit = 100000;
 		if (limits.LowerLimit == -1)
 			limits.LowerLimit = 0;

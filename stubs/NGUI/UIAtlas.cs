@@ -1,0 +1,30 @@
+// Stand-in for NGUI: UIAtlas.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIAtlas : MonoBehaviour
+{
+    private List<UISpriteData> mSprites = new List<UISpriteData>();
+
+    public List<UISpriteData> spriteList
+    {
+        get { return mSprites; }
+        set { mSprites = value; }
+    }
+
+    public UISpriteData GetSprite(string name)
+    {
+        if (string.IsNullOrEmpty(name))
+        {
+            return null;
+        }
+        foreach (UISpriteData sprite in mSprites)
+        {
+            if (sprite != null && sprite.name == name)
+            {
+                return sprite;
+            }
+        }
+        return null;
+    }
+}

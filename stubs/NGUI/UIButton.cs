@@ -1,0 +1,4 @@
+// Stand-in for NGUI: UIButton.
+public class UIButton : UIButtonColor
+{
+}

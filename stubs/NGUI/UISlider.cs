@@ -1,0 +1,4 @@
+// Stand-in for NGUI: UISlider.
+public class UISlider : UIProgressBar
+{
+}

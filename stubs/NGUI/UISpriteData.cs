@@ -1,0 +1,5 @@
+// Stand-in for NGUI: UISpriteData.
+public class UISpriteData
+{
+    public string name = "Sprite";
+}

@@ -1,0 +1,19 @@
+// Stand-in for the Parse SDK (Unity): ParseClient, plus the stand-in-only ResetStore for tests.
+namespace Parse
+{
+    public static class ParseClient
+    {
+        public static string ApplicationId { get; private set; }
+
+        public static void Initialize(string applicationId, string dotnetKey)
+        {
+            ApplicationId = applicationId;
+        }
+
+        public static void ResetStore()
+        {
+            ParseStore.Clear();
+            ParseUser.ClearCurrentUser();
+        }
+    }
+}

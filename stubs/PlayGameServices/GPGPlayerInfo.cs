@@ -1,0 +1,6 @@
+// Stand-in for Prime31 Play Game Services: GPGPlayerInfo (the signed-in player).
+public class GPGPlayerInfo
+{
+	public string playerId;
+	public string name;
+}

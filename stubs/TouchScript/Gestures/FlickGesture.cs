@@ -1,0 +1,7 @@
+// Stand-in for TouchScript: FlickGesture.
+namespace TouchScript.Gestures
+{
+    public class FlickGesture : Gesture
+    {
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for Unibill: Unibill.Impl.BillingPlatform.
+namespace Unibill.Impl
+{
+    public enum BillingPlatform
+    {
+        GooglePlay,
+        AmazonAppStore,
+        AppleAppStore,
+        MacAppStore,
+        WindowsPhone8,
+        UnityEditor
+    }
+}

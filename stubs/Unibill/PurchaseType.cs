@@ -1,0 +1,7 @@
+// Stand-in for Unibill: PurchaseType.
+public enum PurchaseType
+{
+    Consumable,
+    NonConsumable,
+    Subscription
+}

@@ -1,0 +1,43 @@
+// Stand-in for UnityEngine (Unity 4.6): Debug.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message)
+        {
+            Write("Log", message);
+        }
+
+        public static void Log(object message, Object context)
+        {
+            Write("Log", message);
+        }
+
+        public static void LogWarning(object message)
+        {
+            Write("Warning", message);
+        }
+
+        public static void LogWarning(object message, Object context)
+        {
+            Write("Warning", message);
+        }
+
+        public static void LogError(object message)
+        {
+            Write("Error", message);
+        }
+
+        public static void LogError(object message, Object context)
+        {
+            Write("Error", message);
+        }
+
+        private static void Write(string level, object message)
+        {
+            Console.WriteLine("[" + level + "] " + (message == null ? "Null" : message.ToString()));
+        }
+    }
+}

@@ -1,0 +1,53 @@
+// Stand-in for UnityEngine (Unity 4.6): GUILayout and GUILayoutOption.
+namespace UnityEngine
+{
+    public sealed class GUILayoutOption
+    {
+        internal readonly string Kind;
+        internal readonly float Value;
+
+        internal GUILayoutOption(string kind, float value)
+        {
+            Kind = kind;
+            Value = value;
+        }
+    }
+
+    public static class GUILayout
+    {
+        public static bool Button(string text, params GUILayoutOption[] options)
+        {
+            return Host.PressedButtons.Contains(text);
+        }
+
+        public static GUILayoutOption Height(float height)
+        {
+            return new GUILayoutOption("Height", height);
+        }
+
+        public static string TextField(string text, params GUILayoutOption[] options)
+        {
+            return text;
+        }
+
+        public static void Label(string text, params GUILayoutOption[] options)
+        {
+        }
+
+        public static void Space(float pixels)
+        {
+        }
+
+        public static void BeginArea(Rect screenRect)
+        {
+        }
+
+        public static void BeginArea(Rect screenRect, string text)
+        {
+        }
+
+        public static void EndArea()
+        {
+        }
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for UnityEngine (Unity 4.6): Rect.
+namespace UnityEngine
+{
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float left, float top, float width, float height)
+        {
+            x = left;
+            y = top;
+            this.width = width;
+            this.height = height;
+        }
+
+        public override string ToString()
+        {
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+        }
+    }
+}

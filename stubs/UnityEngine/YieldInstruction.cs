@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine (Unity 4.6): YieldInstruction.
+namespace UnityEngine
+{
+    public class YieldInstruction
+    {
+    }
+}
