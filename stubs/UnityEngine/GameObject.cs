@@ -101,7 +101,7 @@ namespace UnityEngine
             }
             foreach (Type required in World.RequiredComponents(componentType))
             {
-                if (GetComponent(required) == null)
+                if (!required.IsAssignableFrom(componentType) && GetComponent(required) == null)
                 {
                     AddComponent(required);
                 }

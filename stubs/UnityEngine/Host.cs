@@ -5,9 +5,12 @@
 // Reset gives a fresh world: no objects or coroutines, clock 0, timeScale 1, scene "Loader" (index 0), no SceneBuilder, inputs cleared.
 // NewPrefab makes an asset GameObject: no messages, not found by Find*; parent children to it before adding their components.
 // SceneBuilder builds a loaded scene's content by level name. QuitRequested tells Application.Quit was called.
+// Run(action) runs host code as the main thread does: task continuations it starts (Parse's) run on the main thread, as do a frame's.
 // ScriptExceptions holds what script messages and coroutines threw (printed too; the game goes on, as in Unity).
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -23,7 +26,67 @@ namespace UnityEngine
         {
             for (int i = 0; i < frames; i++)
             {
-                World.RunFrame();
+                RunFrame();
+            }
+        }
+
+        public static void Run(Action action)
+        {
+            Task call = Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.None, MainThread);
+            MainThread.RunQueued();
+            if (call.IsFaulted)
+            {
+                throw call.Exception.InnerException;
+            }
+        }
+
+        private static void RunFrame()
+        {
+            Run(World.RunFrame);
+        }
+
+        private static readonly MainThreadScheduler MainThread = new MainThreadScheduler();
+
+        private sealed class MainThreadScheduler : TaskScheduler
+        {
+            private readonly Queue<Task> _queue = new Queue<Task>();
+
+            protected override void QueueTask(Task task)
+            {
+                lock (_queue)
+                {
+                    _queue.Enqueue(task);
+                }
+            }
+
+            protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued)
+            {
+                return false;
+            }
+
+            protected override IEnumerable<Task> GetScheduledTasks()
+            {
+                lock (_queue)
+                {
+                    return _queue.ToArray();
+                }
+            }
+
+            public void RunQueued()
+            {
+                while (true)
+                {
+                    Task task;
+                    lock (_queue)
+                    {
+                        if (_queue.Count == 0)
+                        {
+                            return;
+                        }
+                        task = _queue.Dequeue();
+                    }
+                    TryExecuteTask(task);
+                }
             }
         }
 
@@ -35,7 +98,7 @@ namespace UnityEngine
                 {
                     return true;
                 }
-                World.RunFrame();
+                RunFrame();
             }
             return condition();
         }

@@ -1,0 +1,110 @@
+using System;
+using UnityEngine;
+
+public class AdvertManager
+{
+    public enum InterstitialAdvertProvider
+    {
+        AdColony,
+        Random
+    }
+
+    #region FIELDS
+    private static AdvertManager _instance;
+
+    private AdColonyHandler _adColony;
+    private Action<bool> _onRewardedAdvertDone;
+    #endregion
+
+    #region PROPERTIES
+    public static AdvertManager Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = new AdvertManager();
+            }
+
+            return _instance;
+        }
+    }
+
+    public AdColonyHandler AdColony
+    {
+        get { return _adColony; }
+    }
+    #endregion
+
+    #region CONSTRUCTOR
+    private AdvertManager()
+    {
+        _adColony = new AdColonyHandler();
+    }
+    #endregion
+
+    public void Init()
+    {
+        _adColony.Init();
+
+        global::AdColony.OnV4VCResult += OnV4VCResult;
+    }
+
+    public void ShowInterstitial(InterstitialAdvertProvider provider, Action onDone)
+    {
+        switch (provider)
+        {
+            case InterstitialAdvertProvider.AdColony:
+            case InterstitialAdvertProvider.Random:
+                _adColony.ShowAdvert(delegate(bool adShown)
+                {
+                    if (onDone != null)
+                        onDone();
+                });
+                break;
+        }
+    }
+
+    public void ShowSaveMeAd(InterstitialAdvertProvider provider, Action<bool> onDone)
+    {
+        _onRewardedAdvertDone = onDone;
+
+        switch (provider)
+        {
+            case InterstitialAdvertProvider.AdColony:
+            case InterstitialAdvertProvider.Random:
+                _adColony.ShowSaveMeAdvert(OnRewardedAdvertDone);
+                break;
+        }
+    }
+
+    public void ShowStoreAd(InterstitialAdvertProvider provider, Action<bool> onDone)
+    {
+        _onRewardedAdvertDone = onDone;
+
+        switch (provider)
+        {
+            case InterstitialAdvertProvider.AdColony:
+            case InterstitialAdvertProvider.Random:
+                _adColony.ShowStoreAdvert(OnRewardedAdvertDone);
+                break;
+        }
+    }
+
+    #region EVENT HANDLERS
+    private void OnRewardedAdvertDone(bool watchedVideo)
+    {
+        Action<bool> onDone = _onRewardedAdvertDone;
+        _onRewardedAdvertDone = null;
+
+        if (onDone != null)
+            onDone(watchedVideo);
+    }
+
+    private void OnV4VCResult(bool success, string currencyName, int currencyAwarded)
+    {
+        Debug.Log(string.Format("AdvertManager: Rewarded advert finished. Success: {0}", success));
+        OnRewardedAdvertDone(success);
+    }
+    #endregion
+}

@@ -1,0 +1,49 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Animator))]
+public class AnimatedActivatableObject : ActivatableObject
+{
+    private const string ACTIVATED = "Activated";
+
+    private Animator _animator;
+
+    public override void Activate()
+    {
+        IsActivated = true;
+        _animator.SetBool(ACTIVATED, true);
+
+        if (_autoDeactivate)
+        {
+            Deactivate();
+        }
+    }
+
+    protected override void DeactivateNow()
+    {
+        IsActivated = false;
+        _animator.SetBool(ACTIVATED, false);
+    }
+
+    protected void Awake()
+    {
+        _animator = GetComponent<Animator>();
+    }
+
+    protected void OnEnable()
+    {
+        if (_animator == null)
+        {
+            Debug.LogError(string.Format("AnimatedActivatableObject: {0} has no Animator!", gameObject.name));
+            return;
+        }
+
+        if (IsActivated)
+        {
+            Activate();
+        }
+        else
+        {
+            DeactivateNow();
+        }
+    }
+}

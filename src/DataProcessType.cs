@@ -1,0 +1,6 @@
+public enum DataProcessType
+{
+    LocalOnly,
+    CloudOnly,
+    Both
+}

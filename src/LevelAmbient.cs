@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LevelAmbient : MonoBehaviour
+{
+    public Color _sceneAmbientColor = Color.black;
+}
