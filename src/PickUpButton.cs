@@ -15,6 +15,7 @@ public class PickUpButton : MonoBehaviour
     protected void Awake()
     {
         _pickUpButton = transform;
+        GameManager.Instance.Player.GetComponent<BandageManager>().OnBandagePickup += OnBandagePickup;
     }
 
     protected void OnEnable()

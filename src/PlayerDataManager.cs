@@ -326,10 +326,10 @@ public class PlayerDataManager
         SaveToLocal();
         SaveToCloud();
 
+        IsProcessing = false;
+
         if (_onLoadSuccess != null)
             _onLoadSuccess();
-
-        IsProcessing = false;
     }
 
     private void OnGoogleHandlerLoadFailed(string error)

@@ -3,30 +3,44 @@ using UnityEngine;
 [RequireComponent(typeof(AudioSource))]
 public class SoundEffectManager : MonoBehaviour
 {
-    protected AudioSource _audioSource;
+    private AudioSource _audioSource;
     private SceneAudioManager _sceneAudioManager;
     private float _volume;
 
+    public AudioSource AudioSource
+    {
+        get
+        {
+            if (_audioSource == null)
+            {
+                _audioSource = GetComponent<AudioSource>();
+                _volume = _audioSource.volume;
+            }
+
+            return _audioSource;
+        }
+    }
+
     public float SoundDuration
     {
-        get { return _audioSource.clip.length; }
+        get { return AudioSource.clip.length; }
     }
 
     public virtual void Play()
     {
         SetVolume();
-        _audioSource.Play();
+        AudioSource.Play();
     }
 
     public void PlayDelayed(float delaySeconds)
     {
         SetVolume();
-        _audioSource.PlayDelayed(delaySeconds);
+        AudioSource.PlayDelayed(delaySeconds);
     }
 
     public void Stop()
     {
-        _audioSource.Stop();
+        AudioSource.Stop();
     }
 
     private void SetVolume()
@@ -38,20 +52,15 @@ public class SoundEffectManager : MonoBehaviour
 
         if (_sceneAudioManager != null)
         {
-            _audioSource.volume = _volume * _sceneAudioManager.SoundEffectsVolume;
+            AudioSource.volume = _volume * _sceneAudioManager.SoundEffectsVolume;
         }
     }
 
     protected void Awake()
     {
-        _audioSource = GetComponent<AudioSource>();
-
-        if (_audioSource == null)
+        if (GetComponent<AudioSource>() == null)
         {
             Debug.LogError(string.Format("SoundEffectManager: {0} has no AudioSource!", gameObject.name));
-            return;
         }
-
-        _volume = _audioSource.volume;
     }
 }

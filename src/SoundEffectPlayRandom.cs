@@ -5,14 +5,9 @@ public class SoundEffectPlayRandom : SoundEffectManager
 {
     public List<AudioClip> _soundEffects;
 
-    public AudioSource AudioSource
-    {
-        get { return _audioSource; }
-    }
-
     public override void Play()
     {
-        _audioSource.clip = _soundEffects[Random.Range(0, _soundEffects.Count)];
+        AudioSource.clip = _soundEffects[Random.Range(0, _soundEffects.Count)];
         base.Play();
     }
 }

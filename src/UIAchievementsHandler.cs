@@ -198,6 +198,7 @@ public class UIAchievementsHandler : MonoBehaviour
                                     existingData.CompletedSteps      = achievementData.CompletedSteps;
                                     existingData.NumberOfSteps       = achievementData.NumberOfSteps;
                                     existingData.Achievement         = achievementData.Achievement;
+                                    existingData.State               = AchievementsManager.AchievementState.Locked;
                                 }
                                 break;
                             

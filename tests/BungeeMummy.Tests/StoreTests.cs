@@ -1,0 +1,512 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using Items = InventoryDataManager.Items;
+using State = AchievementsManager.AchievementState;
+using Achievement = AchievementsManager.Achievement;
+using Skins = SkinsHandler.AvailableSkins;
+
+public class StoreTests : GameTest
+{
+    private static InventoryDataManager Inventory { get { return DataManager.Instance.Inventory; } }
+
+    [Fact]
+    public void FeatherFallButtonSlowsThePlayerForItsLifetimeAndUsesOne()
+    {
+        BootGame();
+        Inventory.SetItemGained(Items.FeatherFall, 2);
+        GameObject player = Phero("Player");
+        PowerupBarUI bar = PowerupBar();
+        Assert.Equal("2", Text(bar._featherFallButton));
+
+        bar.FeatherFall();
+
+        Assert.Equal(3f, player.rigidbody.drag);
+        Assert.NotNull(player.FindChild("FeatherFallEffect(Clone)"));
+        Assert.Equal("1", Text(bar._featherFallButton));
+        Assert.True(bar._featherFallButton.isEnabled);
+        Assert.Equal(1, Inventory.GetItemAmount(Items.FeatherFall));
+        Host.Step(1260);
+        Assert.Equal(0f, player.rigidbody.drag);
+        Assert.True(player.GetComponent<FeatherFallPowerup>() == null);
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    [Fact]
+    public void ArmourWornAlreadyOnlySaysSoAndTheRefreshedBarShowsNewCounts()
+    {
+        BootGame();
+        Inventory.SetItemGained(Items.Armour, 1);
+        GameObject player = Phero("Player");
+        PowerupBarUI bar = PowerupBar();
+        UIController ui = UiRoot();
+
+        bar.Armour();
+        Assert.Equal(5, player.GetComponent<PlayerHitPoints>().CurrentHitPoints);
+        Assert.NotNull(player.FindChildByTag("ItemEquipmentLocationCentre").FindChild("ArmourModel(Clone)"));
+        Assert.False(bar._armourButton.isEnabled);
+
+        Inventory.SetItemGained(Items.Armour, 1);
+        ui.RefreshPowerupBarUI();
+        Assert.True(bar._armourButton.isEnabled);
+        bar.Armour();
+
+        Assert.Equal("Armour powerup already activated!", Object.FindObjectOfType<UIMessageHandler>().GetComponentInChildren<UILabel>().text);
+        Assert.Equal(1, Inventory.GetItemAmount(Items.Armour));
+        Assert.Equal("1", Text(bar._armourButton));
+    }
+
+    [Fact]
+    public void PowerupUnlocksIGotThePowerAndElDoubleOnlyWhileAnotherIsActive()
+    {
+        SignInManager.Instance.GoogleGameService.SignIn(null, null);
+        BootGame();
+        Inventory.SetItemGained(Items.FeatherFall, 2);
+        Inventory.SetItemGained(Items.Armour, 1);
+        Phero("Player");
+        PowerupBarUI bar = PowerupBar();
+
+        bar.FeatherFall();
+        Assert.Equal(State.Unclaimed, AchievementState(Achievement.IGotThePower));
+        Host.Step(1260);
+        bar.Armour();
+        Assert.Equal(State.Locked, AchievementState(Achievement.ElDouble));
+        bar.FeatherFall();
+        Assert.Equal(State.Unclaimed, AchievementState(Achievement.ElDouble));
+    }
+
+    [Fact]
+    public void HiddenBarHidesAgainUnpausesAndRestoresButtonsAfterAPowerup()
+    {
+        BootGame();
+        DataManager.Instance.GameSettings.Set("AlwaysShowPowerupBar", false);
+        Inventory.SetItemGained(Items.FeatherFall, 1);
+        Phero("Player");
+        PowerupBarUI bar = PowerupBar();
+        UIButton pause = Button(null, "Pause");
+        pause.isEnabled = false;
+        bar._disabledButtons.Add(pause);
+        GameManager.Instance.PauseGame.Pause(false);
+
+        bar.FeatherFall();
+
+        Assert.False(GameManager.Instance.PauseGame.IsPaused);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(pause.isEnabled);
+        Assert.False(DataManager.Instance.GameSettings.Get("AlwaysShowPowerupBar", true));
+    }
+
+    [Fact]
+    public void LevelStartDressesThePlayerInTheSelectedSkin()
+    {
+        DataManager.Instance.GameSettings.Set("SelectedSkin", (int)Skins.MetalSkin);
+        GameObject player = Phero("Player");
+        GameObject madu = Madu("Madu");
+        SkinsHandler skins = LevelManager();
+
+        Host.Step();
+
+        MetalSkin metal = skins._metalSkinPrefab.GetComponent<MetalSkin>();
+        Assert.Equal(Skins.MetalSkin, skins.CurrentSkin);
+        Assert.Same(metal._tutSkin, player.GetComponentInChildren<SkinnedMeshRenderer>().material.mainTexture);
+        Assert.Same(metal._maduSkin, madu.FindChild("MaduBody").GetComponent<MeshRenderer>().material.mainTexture);
+        Assert.Equal(5, player.GetComponent<PlayerHitPoints>().CurrentHitPoints);
+        Assert.NotNull(player.FindChild("ArmourModel(Clone)"));
+        Assert.Same(metal._bumpEffect, player.GetComponent<ParticleEffectPlayOnCollide>()._collisionEffectPrefab);
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    [Fact]
+    public void AnotherSkinTakesOffTheExtrasOfTheLast()
+    {
+        DataManager.Instance.GameSettings.Set("SelectedSkin", (int)Skins.MetalSkin);
+        GameObject player = Phero("Player");
+        GameObject lamp = Madu("Madu").FindChild("Lamp");
+        SkinsHandler skins = LevelManager();
+        Host.Step();
+
+        skins.ActivateSkin(Skins.AstronautSkin);
+        Host.Step();
+
+        Assert.Equal(1, player.GetComponent<PlayerHitPoints>().CurrentHitPoints);
+        Assert.True(player.FindChild("ArmourModel(Clone)") == null);
+        Assert.True(player.GetComponent<ParticleEffectPlayOnCollide>() == null);
+        Assert.Equal(3f, player.rigidbody.drag);
+        Assert.False(lamp.GetComponent<MeshRenderer>().enabled);
+        Assert.NotNull(GameObject.FindGameObjectWithTag("Madu").FindChild("Ufo(Clone)"));
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    [Fact]
+    public void StoreSellsAPowerupForScarabsAndSavesTheInventoryOnClose()
+    {
+        BootGame();
+        Inventory.SetItemGained(Items.Scarab, 250);
+        GameObject store = OpenStore();
+        UIStoreHandler tabs = store.GetComponent<UIStoreHandler>();
+        tabs.EnableSkinsTab();
+        Assert.Equal(tabs._enabledColor, tabs._skinsTab.defaultColor);
+        Assert.Equal(tabs._disabledColor, tabs._powerupsTab.defaultColor);
+        Assert.Equal("Feather Fall", Label(store, "PowerupTitle"));
+        Assert.Equal("You Have:  0", Label(store, "Amount"));
+
+        store.GetComponentInChildren<UIStorePowerupHandler>().BuyPowerup();
+        Assert.Equal("Confirm purchase of 100 scarabs.", DialogBody());
+        PressOk();
+
+        Assert.Equal(150, Inventory.GetItemAmount(Items.Scarab));
+        Assert.Equal(3, Inventory.GetItemAmount(Items.FeatherFall));
+        Assert.Equal("You Have:  3", Label(store, "Amount"));
+        Assert.Equal("150", Object.FindObjectOfType<TotalScarabsUI>().GetComponent<UILabel>().text);
+
+        string file = Path.Combine(DataPath, "INVENTORYDATA.settings");
+        File.Delete(file);
+        tabs.Close();
+        Host.Step(20);
+
+        Assert.True(store == null);
+        InventoryDataManager.InventoryItemData[] saved = new LocalDataHandler("INVENTORYDATA.settings").LoadFile<InventoryDataManager.InventoryItemData[]>();
+        Assert.Contains(saved, item => item.Item == Items.FeatherFall && item.Amount == 3);
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    [Fact]
+    public void TooFewScarabsOnlySaysSoAndBuysNothing()
+    {
+        BootGame();
+        Inventory.SetItemGained(Items.Scarab, 90);
+        GameObject store = OpenStore();
+
+        store.GetComponentInChildren<UIStorePowerupHandler>().BuyPowerup();
+        Assert.Equal("You do not have enough scarabs to buy this item.", DialogBody());
+        PressOk();
+        store.GetComponentInChildren<UIStoreSkinHandler>().BuySkin();
+        Assert.Equal("You do not have enough scarabs to buy this item.", DialogBody());
+        PressOk();
+
+        Assert.Equal(90, Inventory.GetItemAmount(Items.Scarab));
+        Assert.Equal(0, Inventory.GetItemAmount(Items.FeatherFall));
+        Assert.Equal(0, Inventory.GetItemAmount(Items.MetalSkin));
+    }
+
+    [Fact]
+    public void SkinIsPreviewedOnlyInTheStoreThenBoughtCountingSuitUpAndSelectedToWear()
+    {
+        SignInManager.Instance.GoogleGameService.SignIn(null, null);
+        BootGame();
+        Inventory.SetItemGained(Items.Scarab, 600);
+        GameObject player = Phero("Player");
+        Madu("Madu");
+        GameObject store = OpenStore();
+        UIStoreSkinHandler skins = store.GetComponentInChildren<UIStoreSkinHandler>();
+        StoreSkinItem metal = store.GetComponentInChildren<StoreSkinItem>();
+        Assert.True(metal._buyButton.activeSelf);
+        Assert.NotNull(skins._phero.FindChild("ArmourStoreModel(Clone)"));
+        Assert.True(player.GetComponent<ArmourPowerup>() == null);
+
+        skins.BuySkin();
+        Assert.Equal("Confirm purchase of 500 scarabs.", DialogBody());
+        PressOk();
+        Assert.Equal(100, Inventory.GetItemAmount(Items.Scarab));
+        Assert.Equal(1, Inventory.GetItemAmount(Items.MetalSkin));
+        Assert.False(metal._buyButton.activeSelf);
+        Assert.True(metal._selectButton.activeSelf);
+        DataManager.Instance.Achievements.ConvertToAchievementData(null);
+        Assert.Equal(State.Unclaimed, AchievementState(Achievement.SuitUp1));
+        Assert.Equal(State.Locked, AchievementState(Achievement.SuitUp2));
+
+        skins.SelectSkin();
+
+        Assert.True(metal._selectedIcon.activeSelf);
+        Assert.Equal((int)Skins.MetalSkin, DataManager.Instance.GameSettings.Get("SelectedSkin", 0));
+        Assert.Equal(5, player.GetComponent<PlayerHitPoints>().CurrentHitPoints);
+    }
+
+    [Fact]
+    public void ScarabBundleIsAddedOnlyWhenThePurchaseIsPaid()
+    {
+        BootGame();
+        OpenStore();
+        StoreBundleItem bundle = Object.FindObjectOfType<StoreBundleItem>();
+        Assert.Equal("$0.99", Label(bundle.gameObject, "Price"));
+
+        Host.Run(bundle.OnBuyButtonClick);
+        Assert.Equal("Are you sure you want to buy 500 Scarabs?", DialogBody());
+        PressOk();
+        Assert.Equal(0, Inventory.GetItemAmount(Items.Scarab));
+        Assert.Equal("The purchase was not completed, please try again later.", DialogBody());
+        PressOk();
+
+        Unibiller.ApproveNextPurchase();
+        Host.Run(bundle.OnBuyButtonClick);
+        PressOk();
+        Assert.Equal(500, Inventory.GetItemAmount(Items.Scarab));
+    }
+
+    [Fact]
+    public void AdvertShareAndInviteEachEarnScarabsOncePerSixHours()
+    {
+        BootGame();
+        OpenStore();
+        UIStoreEarnHandler earn = Object.FindObjectOfType<UIStoreEarnHandler>();
+        AdColony.MakeVideoAvailable("YOUR_ADCOLONY_STORE_ZONE_ID", "Scarabs", 50);
+        AdColony.MakeVideoAvailable("YOUR_ADCOLONY_STORE_ZONE_ID", "Scarabs", 50);
+        FB.SelectFriends("1", "2", "3");
+
+        Host.Run(earn.WatchAdvert);
+        Host.Run(earn.ShareOnFacebook);
+        Host.Run(earn.InviteFacebookFriends);
+        Host.Step(5);
+        Assert.Equal(50 + 20 + 3, Inventory.GetItemAmount(Items.Scarab));
+
+        Host.Run(earn.WatchAdvert);
+        Host.Run(earn.ShareOnFacebook);
+        Host.Run(earn.InviteFacebookFriends);
+        Host.Step(5);
+        Assert.Equal(73, Inventory.GetItemAmount(Items.Scarab));
+        List<string> waits = new List<UIDialogBoxHandler>(Object.FindObjectsOfType<UIDialogBoxHandler>()).ConvertAll(dialog => Label(dialog.gameObject, "BodyText"));
+        Assert.Contains(waits, text => text.StartsWith("You can watch another advert in 5:59:"));
+        Assert.Contains(waits, text => text.StartsWith("You can share your next post in 5:59:"));
+        Assert.Contains(waits, text => text.StartsWith("You can invite friends in 5:59:"));
+
+        DataManager.Instance.GameSettings.Set("StoreWatchAdvertDone", System.DateTime.Now.AddHours(-6));
+        Host.Run(earn.WatchAdvert);
+        Host.Step(5);
+        Assert.Equal(123, Inventory.GetItemAmount(Items.Scarab));
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    private static State AchievementState(Achievement achievement)
+    {
+        return DataManager.Instance.Achievements.AchievementsDataList.Find(data => data.Achievement == achievement).State;
+    }
+
+    private static GameObject Node(GameObject parent, string name, string tag = "Untagged")
+    {
+        GameObject node = new GameObject(name);
+        node.tag = tag;
+        node.transform.parent = parent == null ? null : parent.transform;
+        return node;
+    }
+
+    private static UILabel NewLabel(GameObject parent, string name)
+    {
+        return Node(parent, name).AddComponent<UILabel>();
+    }
+
+    private static UIButton Button(GameObject parent, string name)
+    {
+        GameObject button = Node(parent, name);
+        NewLabel(button, "Label");
+        return button.AddComponent<UIButton>();
+    }
+
+    private static string Text(UIButton button)
+    {
+        return button.GetComponentInChildren<UILabel>().text;
+    }
+
+    private static string Label(GameObject root, string name)
+    {
+        return root.FindChild(name).GetComponent<UILabel>().text;
+    }
+
+    private static SoundEffectManager Sound(GameObject on)
+    {
+        on.AddComponent<AudioSource>().clip = AudioClip.Create("Click", 2205, 1, 44100, false);
+        return on.AddComponent<SoundEffectManager>();
+    }
+
+    private static GameObject Phero(string tag, GameObject parent = null)
+    {
+        GameObject phero = Node(parent, "Phero", tag);
+        Node(phero, "Body").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+        Node(phero, "Centre", "ItemEquipmentLocationCentre");
+        if (parent == null)
+        {
+            phero.AddComponent<Rigidbody>();
+            phero.AddComponent<PlayerHitPoints>();
+        }
+        return phero;
+    }
+
+    private static GameObject Madu(string tag, GameObject parent = null)
+    {
+        GameObject madu = Node(parent, "Madu", tag);
+        Node(madu, "MaduBody").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+        GameObject lamp = Node(madu, "Lamp");
+        Node(lamp, "Flame");
+        lamp.AddComponent<MeshRenderer>();
+        lamp.AddComponent<CapsuleCollider>();
+        Node(madu, "Centre", "ItemEquipmentLocationCentre");
+        return madu;
+    }
+
+    private static PowerupBarUI PowerupBar()
+    {
+        GameObject bar = new GameObject("PowerupBar");
+        bar.SetActive(false);
+        bar.AddComponent<TweenPosition>();
+        PowerupsHandler handler = bar.AddComponent<PowerupsHandler>();
+        handler._featherFallEffectPrefab = Host.NewPrefab("FeatherFallEffect");
+        handler._armourModelPrefab = Host.NewPrefab("ArmourModel");
+        handler._hitEffectPrefab = Host.NewPrefab("HitEffect");
+        PowerupBarUI ui = bar.AddComponent<PowerupBarUI>();
+        foreach (string name in new[] { "doubleLengthBandage", "featherFall", "stunBandage", "armour", "floatingBalloon", "maduFly", "strongBandage" })
+            SetField(ui, "_" + name + "Button", Button(bar, name));
+        ui._disabledButtons = new List<UIButton>();
+        ui._powerupSound = Sound(Node(bar, "PowerupSound"));
+        bar.SetActive(true);
+        return ui;
+    }
+
+    private static SkinsHandler LevelManager()
+    {
+        GameObject manager = new GameObject("GameManager");
+        manager.SetActive(false);
+        manager.AddComponent<GameManager>();
+        SkinsHandler skins = manager.AddComponent<SkinsHandler>();
+        SkinPrefabs(skins);
+        manager.SetActive(true);
+        return skins;
+    }
+
+    private static void SkinPrefabs(SkinsHandler skins)
+    {
+        skins._defaultSkinPrefab = SkinPrefab<DefaultSkin>("DefaultSkin").gameObject;
+        MetalSkin metal = SkinPrefab<MetalSkin>("MetalSkin");
+        metal._armourModelPrefab = Host.NewPrefab("ArmourModel");
+        metal._armourModelStorePrefab = Host.NewPrefab("ArmourStoreModel");
+        metal._armourHitEffectPrefab = Host.NewPrefab("HitEffect");
+        metal._hasBumpEffect = true;
+        metal._bumpEffect = Host.NewPrefab("Sparks");
+        skins._metalSkinPrefab = metal.gameObject;
+        AstronautSkin astronaut = SkinPrefab<AstronautSkin>("AstronautSkin");
+        astronaut._maduUfoPrefab = Host.NewPrefab("Ufo");
+        Node(astronaut._maduUfoPrefab, "Light").AddComponent<Light>();
+        astronaut._maduUfoStorePrefab = astronaut._maduUfoPrefab;
+        skins._astronautPrefab = astronaut.gameObject;
+    }
+
+    private static T SkinPrefab<T>(string name) where T : SkinBase
+    {
+        T skin = Host.NewPrefab(name).AddComponent<T>();
+        skin._hasTutSkin = skin._hasMaduSkin = true;
+        skin._tutSkin = new Texture2D(64, 64);
+        skin._maduSkin = new Texture2D(32, 32);
+        return skin;
+    }
+
+    private static UIController UiRoot()
+    {
+        Node(null, "UICamera", "MainUICamera").AddComponent<Camera>();
+        NewLabel(null, "TotalScarabs").gameObject.AddComponent<TotalScarabsUI>();
+        GameObject root = new GameObject("UI Root");
+        root.SetActive(false);
+        UIController ui = root.AddComponent<UIController>();
+        ui._messagePrefab = Host.NewPrefab("Message");
+        GameObject text = Node(ui._messagePrefab, "Text");
+        text.AddComponent<UILabel>();
+        text.AddComponent<TweenAlpha>();
+        ui._messagePrefab.AddComponent<UIMessageHandler>();
+        ui._dialogBoxPrefab = Host.NewPrefab("DialogBox");
+        NewLabel(ui._dialogBoxPrefab, "TitleText");
+        NewLabel(ui._dialogBoxPrefab, "BodyText");
+        GameObject grid = Node(ui._dialogBoxPrefab, "Buttons");
+        foreach (string name in new[] { "OK", "OKOnly", "Cancel" })
+            Button(grid, name);
+        grid.AddComponent<UIGrid>();
+        Sound(ui._dialogBoxPrefab);
+        ui._dialogBoxPrefab.AddComponent<UIDialogBoxHandler>();
+        ui._settingsPrefab = Host.NewPrefab("Settings");
+        ui._activityIndicatorPrefab = Host.NewPrefab("ActivityIndicator");
+        ui._storePrefab = StorePrefab();
+        root.SetActive(true);
+        return ui;
+    }
+
+    private static GameObject StorePrefab()
+    {
+        GameObject store = Host.NewPrefab("Store");
+        UIButton[] tabs = { Button(store, "PowerupsTab"), Button(store, "SkinsTab"), Button(store, "BundlesTab"), Button(store, "FreeTab") };
+        foreach (UIButton tab in tabs)
+            tab.gameObject.AddComponent<UISprite>().color = tab == tabs[0] ? new Color(1f, 1f, 1f, 1f) : new Color(0.73f, 0.73f, 0.73f, 1f);
+
+        GameObject powerups = Node(store, "PowerupsPanel");
+        GameObject grid = Node(powerups, "Grid");
+        GameObject item = Node(grid, "FeatherFall");
+        NewLabel(item, "PackSize");
+        item.AddComponent<UISprite>();
+        StorePowerupItem powerup = item.AddComponent<StorePowerupItem>();
+        powerup._item = Items.FeatherFall;
+        powerup._title = "Feather Fall";
+        powerup._price = 100;
+        powerup._packSize = 3;
+        powerup._titleLabel = NewLabel(powerups, "PowerupTitle");
+        powerup._descrptionLabel = powerup._priceLabel = NewLabel(powerups, "Price");
+        powerup._currentAmount = NewLabel(powerups, "Amount");
+        grid.AddComponent<UICenterOnChild>();
+        powerups.AddComponent<UISpriteAnimation>();
+        UIStorePowerupHandler powerupHandler = powerups.AddComponent<UIStorePowerupHandler>();
+        powerupHandler._grid = grid;
+        powerupHandler._buyingSound = Sound(Node(powerups, "BuySound"));
+
+        GameObject skins = Node(store, "SkinsPanel");
+        GameObject skinGrid = Node(skins, "Grid");
+        GameObject skinItem = Node(skinGrid, "Metal");
+        StoreSkinItem skin = skinItem.AddComponent<StoreSkinItem>();
+        skin._selectButton = Node(skinItem, "Select");
+        skin._buyButton = Node(skinItem, "Buy");
+        skin._selectedIcon = Node(skinItem, "Selected");
+        skin._selectedIcon.SetActive(false);
+        skinItem.AddComponent<UISprite>();
+        skin._item = Items.MetalSkin;
+        skin._skin = Skins.MetalSkin;
+        skin._title = "Metal";
+        skin._price = 500;
+        skin._titleLabel = skin._descrptionLabel = skin._priceLabel = NewLabel(skins, "SkinText");
+        skinGrid.AddComponent<UICenterOnChild>();
+        UIStoreSkinHandler skinHandler = skins.AddComponent<UIStoreSkinHandler>();
+        skinHandler._grid = skinGrid;
+        skinHandler._phero = Phero("Untagged", skins);
+        skinHandler._madu = Madu("Untagged", skins);
+        skinHandler._buyingSound = Sound(Node(skins, "BuySound"));
+
+        GameObject bundle = Node(store, "SmallBundle");
+        StoreBundleItem bundleItem = bundle.AddComponent<StoreBundleItem>();
+        bundleItem._name = NewLabel(bundle, "Name");
+        bundleItem._scarabAmountLabel = NewLabel(bundle, "ScarabAmount");
+        bundleItem._priceLabel = NewLabel(bundle, "Price");
+        Node(store, "FreePanel").AddComponent<UIStoreEarnHandler>();
+
+        Sound(store);
+        UIStoreHandler handler = store.AddComponent<UIStoreHandler>();
+        handler._powerupsTab = tabs[0];
+        handler._skinsTab = tabs[1];
+        handler._bundlesTab = tabs[2];
+        handler._freeTab = tabs[3];
+        return store;
+    }
+
+    private static GameObject OpenStore()
+    {
+        UIController ui = UiRoot();
+        SkinPrefabs(GameManager.Instance.SkinsHandler);
+        ui.ShowStore();
+        Host.Step(2);
+        return Object.FindObjectOfType<UIStoreHandler>().gameObject;
+    }
+
+    private static string DialogBody()
+    {
+        UIDialogBoxHandler dialog = Object.FindObjectOfType<UIDialogBoxHandler>();
+        return dialog == null ? null : Label(dialog.gameObject, "BodyText");
+    }
+
+    private static void PressOk()
+    {
+        Host.Run(Object.FindObjectOfType<UIDialogBoxHandler>().OnOkButtonPress);
+        Host.Step(20);
+    }
+}
