@@ -1,4 +1,4 @@
-// Stand-in for the Parse SDK (Unity): ParseClient, plus the stand-in-only ResetStore for tests.
+// Stand-in for the Parse SDK (Unity): ParseClient, plus the stand-in-only ResetStore and SetServerReachable for tests.
 namespace Parse
 {
     public static class ParseClient
@@ -8,6 +8,11 @@ namespace Parse
         public static void Initialize(string applicationId, string dotnetKey)
         {
             ApplicationId = applicationId;
+        }
+
+        public static void SetServerReachable(bool reachable)
+        {
+            ParseStore.Reachable = reachable;
         }
 
         public static void ResetStore()

@@ -43,10 +43,13 @@ namespace Parse
         private static Random _random = new Random(1);
         private static long _sequence;
 
+        public static bool Reachable = true;
+
         public static void Clear()
         {
             lock (Sync)
             {
+                Reachable = true;
                 _classes.Clear();
                 _random = new Random(1);
                 _sequence = 0;
@@ -55,6 +58,7 @@ namespace Parse
 
         public static IEnumerable<ParseStoredObject> All(string className)
         {
+            Reach();
             Dictionary<string, ParseStoredObject> objects;
             if (!_classes.TryGetValue(className, out objects))
                 return Enumerable.Empty<ParseStoredObject>();
@@ -72,6 +76,7 @@ namespace Parse
 
         public static ParseStoredObject Create(string className)
         {
+            Reach();
             Dictionary<string, ParseStoredObject> objects;
             if (!_classes.TryGetValue(className, out objects))
             {
@@ -96,9 +101,16 @@ namespace Parse
 
         public static void Remove(ParseStoredObject record)
         {
+            Reach();
             Dictionary<string, ParseStoredObject> objects;
             if (_classes.TryGetValue(record.ClassName, out objects))
                 objects.Remove(record.ObjectId);
+        }
+
+        public static void Reach()
+        {
+            if (!Reachable)
+                throw new ParseException(ParseException.ErrorCode.ConnectionFailed, "The Parse server cannot be reached.");
         }
 
         public static bool CanRead(ParseStoredObject record)
