@@ -5,7 +5,6 @@ public class AdvertManager
 {
     public enum InterstitialAdvertProvider
     {
-        AdColony,
         Random
     }
 
@@ -52,43 +51,25 @@ public class AdvertManager
 
     public void ShowInterstitial(InterstitialAdvertProvider provider, Action onDone)
     {
-        switch (provider)
+        _adColony.ShowAdvert(delegate(bool adShown)
         {
-            case InterstitialAdvertProvider.AdColony:
-            case InterstitialAdvertProvider.Random:
-                _adColony.ShowAdvert(delegate(bool adShown)
-                {
-                    if (onDone != null)
-                        onDone();
-                });
-                break;
-        }
+            if (onDone != null)
+                onDone();
+        });
     }
 
     public void ShowSaveMeAd(InterstitialAdvertProvider provider, Action<bool> onDone)
     {
         _onRewardedAdvertDone = onDone;
 
-        switch (provider)
-        {
-            case InterstitialAdvertProvider.AdColony:
-            case InterstitialAdvertProvider.Random:
-                _adColony.ShowSaveMeAdvert(OnRewardedAdvertDone);
-                break;
-        }
+        _adColony.ShowSaveMeAdvert(OnRewardedAdvertDone);
     }
 
     public void ShowStoreAd(InterstitialAdvertProvider provider, Action<bool> onDone)
     {
         _onRewardedAdvertDone = onDone;
 
-        switch (provider)
-        {
-            case InterstitialAdvertProvider.AdColony:
-            case InterstitialAdvertProvider.Random:
-                _adColony.ShowStoreAdvert(OnRewardedAdvertDone);
-                break;
-        }
+        _adColony.ShowStoreAdvert(OnRewardedAdvertDone);
     }
 
     #region EVENT HANDLERS

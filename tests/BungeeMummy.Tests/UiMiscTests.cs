@@ -291,11 +291,11 @@ public class UiMiscTests : GameTest
         bool interstitialDone = false;
         List<bool> rewarded = new List<bool>();
 
-        adverts.ShowInterstitial(Provider.AdColony, () => interstitialDone = true);
+        adverts.ShowInterstitial(Provider.Random, () => interstitialDone = true);
         adverts.ShowSaveMeAd(Provider.Random, rewarded.Add);
-        adverts.ShowStoreAd(Provider.AdColony, rewarded.Add);
+        adverts.ShowStoreAd(Provider.Random, rewarded.Add);
         AdColony.MakeVideoAvailable("YOUR_ADCOLONY_SAVE_ME_ZONE_ID", "Lives", 1);
-        adverts.ShowSaveMeAd(Provider.AdColony, rewarded.Add);
+        adverts.ShowSaveMeAd(Provider.Random, rewarded.Add);
 
         Assert.True(interstitialDone);
         Assert.Equal(new[] { false, false, true }, rewarded);
