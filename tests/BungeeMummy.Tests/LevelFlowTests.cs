@@ -62,6 +62,23 @@ public class LevelFlowTests : GameTest
     }
 
     [Fact]
+    public void LoadLevelWithoutConnectionRaisesTheAdvertChanceAndShowsNoAdvert()
+    {
+        DataManager.Instance.GameSettings.Set(GameSettings.Setting.ShowAdvertProbability, 100);
+        AdColony.MakeVideoAvailable(ADVERT_ZONE);
+        Parse.ParseClient.SetServerReachable(false);
+
+        GameManager.Instance.LevelSequence.LoadLevel(Temple(LevelSequence.Levels.LevelThree));
+        UILoadingScreenHandler loading = Object.FindObjectOfType<UILoadingScreenHandler>();
+        Assert.True(Host.RunUntil(() => loading._startLevelButton.activeSelf, 200));
+
+        Assert.False(loading._hourGlass.activeSelf);
+        Assert.True(AdColony.IsVideoAvailable(ADVERT_ZONE));
+        Assert.Equal(120, DataManager.Instance.GameSettings.Get(GameSettings.Setting.ShowAdvertProbability, 0));
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    [Fact]
     public void ReloadLevelShowsTheSceneWithoutStartButtonOrAdvert()
     {
         EnterLevel(LevelSequence.Levels.LevelThree);

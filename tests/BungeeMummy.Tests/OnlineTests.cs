@@ -206,6 +206,51 @@ public class OnlineTests : GameTest
     }
 
     [Fact]
+    public void LeaderboardWithoutConnectionOffersRetryWhichLoadsTheListOnceReachable()
+    {
+        UIController ui = BootWithUI();
+        SignInToGoogle();
+        Data.PlayerData.SetHighscore(7000);
+        CreateParseAccount();
+        AddScore("anubis", 9000);
+        ParseClient.SetServerReachable(false);
+
+        Host.Run(ui.ShowLeaderboard);
+        Host.Step(10);
+        UILeaderboardHandler board = Object.FindObjectOfType<UILeaderboardHandler>();
+        Assert.True(board._retryLoad.activeSelf);
+        Assert.Equal("Internet Connection is not Available", board._retryLoad.GetComponentInChildren<UILabel>().text);
+        Assert.False(board._loader.activeSelf);
+        Assert.Empty(board._tab1ScrollView.GetComponentsInChildren<UILeaderboardItem>());
+
+        ParseClient.SetServerReachable(true);
+        Host.Run(board.OnRetryLoadClick);
+        Host.Step(10);
+        Assert.False(board._retryLoad.activeSelf);
+        Assert.Equal(new[] { "anubis", PLAYER_ID }, board._tab1ScrollView.GetComponentsInChildren<UILeaderboardItem>().Select(r => r._nicknameLabel.text));
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    [Fact]
+    public void ClaimingWithoutConnectionShowsTheNoConnectionDialogAndGivesNoPrize()
+    {
+        UIController ui = BootWithUI();
+        SignInToGoogle();
+        Data.Achievements.IncrementAchievement(Achievement.Whoopsy);
+        Host.Run(ui.ShowAchievements);
+        ParseClient.SetServerReachable(false);
+
+        Host.Run(Item("Whoopsy").ClaimButton);
+        Host.Step(5);
+        Assert.NotNull(Dialog("Internet connection is unavailable. Please connect to the internet to claim your prize!"));
+        Assert.Equal(0, Amount(Items.Scarab));
+        Assert.False(Data.PlayerData.IsAchievementClaimed(Achievement.Whoopsy));
+        Assert.True(Item("Whoopsy")._claimButton.activeSelf);
+        Assert.True(GetField<Transform>(ui, "_activityIndicatorInstance") == null);
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    [Fact]
     public void DivisionListIsDownloadedAgainOnlyAfterFiveMinutes()
     {
         BootGame();

@@ -245,6 +245,28 @@ public class StoreTests : GameTest
     }
 
     [Fact]
+    public void WithoutConnectionBundlesAndAdvertsOnlySaySoAndGiveNothing()
+    {
+        BootGame();
+        OpenStore();
+        Unibiller.ApproveNextPurchase();
+        AdColony.MakeVideoAvailable("YOUR_ADCOLONY_STORE_ZONE_ID", "Scarabs", 50);
+        Parse.ParseClient.SetServerReachable(false);
+
+        Host.Run(Object.FindObjectOfType<StoreBundleItem>().OnBuyButtonClick);
+        PressOk();
+        Assert.Equal("You need to connect to the internet to buy Scarabs. Connect to WiFi, or Mobile Data and retry.", DialogBody());
+        PressOk();
+        Host.Run(Object.FindObjectOfType<UIStoreEarnHandler>().WatchAdvert);
+        Host.Step(5);
+        Assert.Equal("Internet connection is not available.", DialogBody());
+
+        Assert.Equal(0, Inventory.GetItemAmount(Items.Scarab));
+        Assert.True(AdColony.IsVideoAvailable("YOUR_ADCOLONY_STORE_ZONE_ID"));
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    [Fact]
     public void AdvertShareAndInviteEachEarnScarabsOncePerSixHours()
     {
         BootGame();
