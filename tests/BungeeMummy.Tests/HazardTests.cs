@@ -301,14 +301,9 @@ public class HazardTests : GameTest
         falling._fallOffTimeSeconds = 1f;
         falling._respawnTimeSeconds = 1f;
         platform.SetActive(true);
-        GameObject root = NewObject("MineCart", false, typeof(AnimateObject), typeof(Cart));
-        Cart cart = root.GetComponent<Cart>();
-        cart._layer = -1;
-        cart._cart = Child(root, "Body", typeof(BoxCollider), typeof(Rigidbody), typeof(OnCollider));
-        Rigidbody wheel = Child(root, "Wheel", typeof(Rigidbody)).rigidbody;
-        cart._wheel = wheel.gameObject;
-        root.SetActive(true);
-        slab.rigidbody.isKinematic = wheel.isKinematic = true;
+        Cart cart = NewCart(Vector3.zero);
+        Rigidbody wheel = cart._wheel.rigidbody;
+        slab.rigidbody.isKinematic = true;
 
         platform.SendMessage("OnCollisionEnter", new Collision(AttachBandage(platform).EndPoint.collider));
         Assert.True(falling._warningEffect.isPlaying);
@@ -362,7 +357,6 @@ public class HazardTests : GameTest
         typeof(LevelSequence).GetProperty("CurrentLevel").SetValue(LevelSequence.Instance, new LevelSequence.WorldLevel(LevelSequence.Worlds.Temple, LevelSequence.Levels.LevelThree));
         new GameObject("GameManager", typeof(GameManager));
         new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
-        new GameObject("MainUICamera", typeof(Camera)).tag = "MainUICamera";
         new GameObject("LevelAreas", typeof(TapGesture), typeof(PanGesture)).tag = "LevelAreas";
         new GameObject("Level", typeof(LevelProperties)).GetComponent<LevelProperties>()._lives = lives;
 
@@ -382,67 +376,14 @@ public class HazardTests : GameTest
         _player.SetActive(true);
         new GameObject("Madu", typeof(MaduFollow)).tag = "Madu";
 
-        _ui = new GameObject("UI");
-        _ui.SetActive(false);
-        UIController controller = _ui.AddComponent<UIController>();
-        controller._messagePrefab = Host.NewPrefab("Message");
-        controller._messagePrefab.AddComponent<UILabel>();
-        controller._messagePrefab.AddComponent<TweenAlpha>();
-        controller._messagePrefab.AddComponent<UIMessageHandler>();
+        UIController controller = NewUIRoot();
+        _ui = controller.gameObject;
         controller._saveMeScreenPrefab = Host.NewPrefab("SaveMe");
         controller._saveMeScreenPrefab.AddComponent<UISaveMeDialogHandler>()._scarabLabel = controller._saveMeScreenPrefab.AddComponent<UILabel>();
         controller._storePrefab = Host.NewPrefab("Store");
-        controller._dialogBoxPrefab = DialogPrefab();
-        controller._loadingScreenPrefab = LoadingScreenPrefab();
+        controller._loadingScreenPrefab = LoadingScreenPrefab(new UILoadingScreenHandler.Hints { toWorld = LevelSequence.Worlds.SnowyCity, toLevel = LevelSequence.Levels.HubWorld, hint = "Swing!" });
         _ui.SetActive(true);
         _livesLabel = new GameObject("Lives", typeof(UILabel), typeof(UILivesController)).GetComponent<UILabel>();
-    }
-
-    private static GameObject Child(GameObject parent, string name, params Type[] components)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.parent = parent.transform;
-        foreach (Type component in components)
-        {
-            child.AddComponent(component);
-        }
-        return child;
-    }
-
-    private static GameObject BandagePrefab()
-    {
-        GameObject bandage = Host.NewPrefab("Bandage");
-        Child(bandage, "EndPoint", typeof(SphereCollider), typeof(Rigidbody), typeof(BandageEndPoint), typeof(HitObject));
-        Child(bandage, "TouchEffect", typeof(ParticleSystem));
-        bandage.AddComponent<LineRenderer>();
-        bandage.AddComponent<Bandage>();
-        return bandage;
-    }
-
-    private static GameObject DialogPrefab()
-    {
-        GameObject dialog = Host.NewPrefab("Dialog");
-        Child(dialog, "TitleText", typeof(UILabel));
-        Child(dialog, "BodyText", typeof(UILabel));
-        GameObject grid = Child(dialog, "Buttons", typeof(UIGrid));
-        foreach (string button in new[] { "OK", "OKOnly", "Cancel" })
-        {
-            Child(Child(grid, button, typeof(UIButton)), "Label", typeof(UILabel));
-        }
-        dialog.AddComponent<UIDialogBoxHandler>();
-        return dialog;
-    }
-
-    private static GameObject LoadingScreenPrefab()
-    {
-        GameObject screen = Host.NewPrefab("Loading");
-        UILoadingScreenHandler loading = screen.AddComponent<UILoadingScreenHandler>();
-        loading._hintText = Child(screen, "Hint", typeof(UILabel)).GetComponent<UILabel>();
-        loading._startLevelButton = Child(screen, "Start");
-        loading._hourGlass = Child(screen, "HourGlass");
-        loading._loadingText = Child(screen, "Loading");
-        loading._hints = new List<UILoadingScreenHandler.Hints> { new UILoadingScreenHandler.Hints { toWorld = LevelSequence.Worlds.SnowyCity, toLevel = LevelSequence.Levels.HubWorld, hint = "Swing!" } };
-        return screen;
     }
 
     private static string DialogBody()

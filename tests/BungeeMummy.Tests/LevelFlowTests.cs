@@ -31,7 +31,9 @@ public class LevelFlowTests : GameTest
         {
             _atlas.spriteList.Add(new UISpriteData { name = string.Format("Frame{0:00}", frame) });
         }
-        _loadingScreenPrefab = LoadingScreenPrefab();
+        _loadingScreenPrefab = LoadingScreenPrefab(
+            Hint(LevelSequence.Levels.LevelOne, LevelSequence.Levels.LevelFive, "Tap to shoot a bandage"),
+            Hint(LevelSequence.Levels.LevelSix, LevelSequence.Levels.LevelFifteen, "Swipe across a bandage to cut it"));
         _endLevelPrefab = EndLevelPrefab();
         Host.SceneBuilder = BuildScene;
         BuildScene(Application.loadedLevelName);
@@ -244,14 +246,11 @@ public class LevelFlowTests : GameTest
     private void BuildScene(string levelName)
     {
         _scenesBuilt.Add(levelName);
-        GameObject root = new GameObject("UI Root");
-        root.SetActive(false);
-        UIController ui = root.AddComponent<UIController>();
+        UIController ui = NewUIRoot();
         ui._loadingScreenPrefab = _loadingScreenPrefab;
         ui._endLevelPrefab = _endLevelPrefab;
         ui._storePrefab = Host.NewPrefab("Store");
-        ui._settingsPrefab = Host.NewPrefab("Settings");
-        root.SetActive(true);
+        ui.gameObject.SetActive(true);
         if (levelName.StartsWith("Temple_"))
         {
             new GameObject("Level").AddComponent<LevelProperties>();
@@ -346,26 +345,6 @@ public class LevelFlowTests : GameTest
         return sprite;
     }
 
-    private static GameObject LoadingScreenPrefab()
-    {
-        GameObject prefab = Host.NewPrefab("LoadingScreen");
-        GameObject startButton = Child(prefab, "StartButton");
-        GameObject hourGlass = Child(prefab, "HourGlass");
-        GameObject loadingText = Child(prefab, "LoadingText");
-        UILabel hint = Add<UILabel>(prefab, "Hint");
-        UILoadingScreenHandler handler = prefab.AddComponent<UILoadingScreenHandler>();
-        handler._startLevelButton = startButton;
-        handler._hourGlass = hourGlass;
-        handler._loadingText = loadingText;
-        handler._hintText = hint;
-        handler._hints = new List<UILoadingScreenHandler.Hints>
-        {
-            Hint(LevelSequence.Levels.LevelOne, LevelSequence.Levels.LevelFive, "Tap to shoot a bandage"),
-            Hint(LevelSequence.Levels.LevelSix, LevelSequence.Levels.LevelFifteen, "Swipe across a bandage to cut it")
-        };
-        return prefab;
-    }
-
     private static UILoadingScreenHandler.Hints Hint(LevelSequence.Levels from, LevelSequence.Levels to, string text)
     {
         return new UILoadingScreenHandler.Hints
@@ -420,17 +399,5 @@ public class LevelFlowTests : GameTest
         pyramid.gameObject.AddComponent<SoundEffectManager>();
         Add<ParticleSystem>(pyramid.gameObject, "Sparkles");
         return pyramid;
-    }
-
-    private static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.parent = parent.transform;
-        return child;
-    }
-
-    private static T Add<T>(GameObject parent, string name) where T : Component
-    {
-        return Child(parent, name).AddComponent<T>();
     }
 }

@@ -312,7 +312,7 @@ public class MenuTests : GameTest
                 BuildUi();
                 GameObject pauseBar = new GameObject("PauseBar");
                 pauseBar.SetActive(false);
-                pauseBar.AddComponent<PauseBarUI>()._buttonClickSound = AddSound(pauseBar);
+                pauseBar.AddComponent<PauseBarUI>()._buttonClickSound = ClickSound(pauseBar);
                 pauseBar.SetActive(true);
             }
         };
@@ -339,7 +339,7 @@ public class MenuTests : GameTest
             Child(button, "Label").AddComponent<UILabel>();
             Child(button, "Lock").AddComponent<UISprite>();
             button.AddComponent<UIButton>();
-            AddSound(button);
+            ClickSound(button);
             WorldSelect select = button.AddComponent<WorldSelect>();
             select._world = world;
             select._available = world != Worlds.WaterCaves;
@@ -358,7 +358,7 @@ public class MenuTests : GameTest
             _levels[level] = NewLevelButton(level);
         }
         GameObject back = Child(_levelMap, "Back");
-        back.AddComponent<LevelSelectBackButton>()._buttonClickSound = AddSound(back);
+        back.AddComponent<LevelSelectBackButton>()._buttonClickSound = ClickSound(back);
 
         GameObject scarabs = new GameObject("TotalScarabs");
         scarabs.SetActive(false);
@@ -370,7 +370,7 @@ public class MenuTests : GameTest
         menu.SetActive(false);
         _menu = menu.AddComponent<MainMenuUI>();
         _menu._worldMap = _worldMap;
-        _menu._buttonClick = AddSound(menu);
+        _menu._buttonClick = ClickSound(menu);
         menu.SetActive(true);
     }
 
@@ -396,21 +396,12 @@ public class MenuTests : GameTest
 
     private static void BuildUi()
     {
-        GameObject uiCamera = new GameObject("UICamera");
-        uiCamera.tag = "MainUICamera";
-        uiCamera.AddComponent<Camera>();
-
-        GameObject ui = new GameObject("UIRoot");
-        ui.SetActive(false);
-        UIController controller = ui.AddComponent<UIController>();
-        controller._dialogBoxPrefab = NewDialogPrefab();
-        controller._loadingScreenPrefab = NewLoadingScreenPrefab();
-        controller._settingsPrefab = Host.NewPrefab("Settings");
+        UIController controller = NewUIRoot();
+        controller._loadingScreenPrefab = LoadingScreenPrefab(
+            new UILoadingScreenHandler.Hints { fromWorld = Worlds.Temple, fromLevel = Levels.None, toWorld = Worlds.Temple, toLevel = Levels.HubWorld, hint = "Swing on!" });
         controller._storePrefab = Host.NewPrefab("Store");
         controller._achievementsPrefab = Host.NewPrefab("Achievements");
-        controller._activityIndicatorPrefab = Host.NewPrefab("ActivityIndicator");
-        controller._messagePrefab = Host.NewPrefab("Message");
-        ui.SetActive(true);
+        controller.gameObject.SetActive(true);
     }
 
     private static void NewBackdropLoader()
@@ -427,46 +418,6 @@ public class MenuTests : GameTest
         backdrop.SetActive(true);
     }
 
-    private static GameObject NewDialogPrefab()
-    {
-        GameObject dialog = Host.NewPrefab("DialogBox");
-        Child(dialog, "TitleText").AddComponent<UILabel>();
-        Child(dialog, "BodyText").AddComponent<UILabel>();
-        GameObject grid = Child(dialog, "Buttons");
-        foreach (string name in new[] { "OK", "OKOnly", "Cancel" })
-        {
-            GameObject button = Child(grid, name);
-            Child(button, "Label").AddComponent<UILabel>();
-            button.AddComponent<UIButton>();
-        }
-        grid.AddComponent<UIGrid>();
-        AddSound(dialog);
-        dialog.AddComponent<UIDialogBoxHandler>();
-        return dialog;
-    }
-
-    private static GameObject NewLoadingScreenPrefab()
-    {
-        GameObject screen = Host.NewPrefab("LoadingScreen");
-        UILoadingScreenHandler handler = screen.AddComponent<UILoadingScreenHandler>();
-        handler._startLevelButton = Child(screen, "Start");
-        handler._hourGlass = Child(screen, "HourGlass");
-        handler._loadingText = Child(screen, "Loading");
-        handler._hintText = Child(screen, "Hint").AddComponent<UILabel>();
-        handler._hints = new List<UILoadingScreenHandler.Hints>
-        {
-            new UILoadingScreenHandler.Hints { fromWorld = Worlds.Temple, fromLevel = Levels.None, toWorld = Worlds.Temple, toLevel = Levels.HubWorld, hint = "Swing on!" }
-        };
-        return screen;
-    }
-
-    private static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.parent = parent.transform;
-        return child;
-    }
-
     private static TweenAlpha NewTween(GameObject target, float from, float to)
     {
         TweenAlpha tween = target.AddComponent<TweenAlpha>();
@@ -474,12 +425,6 @@ public class MenuTests : GameTest
         tween.to = to;
         tween.enabled = false;
         return tween;
-    }
-
-    private static SoundEffectManager AddSound(GameObject target)
-    {
-        target.AddComponent<AudioSource>().clip = AudioClip.Create("Click", 4410, 1, 44100, false);
-        return target.AddComponent<SoundEffectManager>();
     }
 
     private static bool IsLive(string name)

@@ -465,25 +465,12 @@ public class OnlineTests : GameTest
     private static UIController BootWithUI()
     {
         BootGame();
-        GameObject camera = new GameObject("UICamera");
-        camera.tag = "MainUICamera";
-        camera.AddComponent<Camera>();
         GameObject audio = NewObject("Audio", false, typeof(AudioSource), typeof(SceneAudioManager));
         audio.GetComponent<AudioSource>().volume = 0.8f;
         audio.GetComponent<SceneAudioManager>()._music = audio.GetComponent<AudioSource>();
         audio.SetActive(true);
 
-        UIController ui = NewObject("UI Root", false, typeof(UIController)).GetComponent<UIController>();
-        ui._dialogBoxPrefab = Prefab("DialogBox");
-        Child(ui._dialogBoxPrefab, "TitleText", typeof(UILabel));
-        Child(ui._dialogBoxPrefab, "BodyText", typeof(UILabel));
-        GameObject buttons = Child(ui._dialogBoxPrefab, "Buttons", typeof(UIGrid));
-        foreach (string name in new[] { "OK", "OKOnly", "Cancel" })
-        {
-            Child(Child(buttons, name, typeof(UIButton)), "Label", typeof(UILabel));
-        }
-        ui._dialogBoxPrefab.AddComponent<UIDialogBoxHandler>();
-        ui._activityIndicatorPrefab = Host.NewPrefab("ActivityIndicator");
+        UIController ui = NewUIRoot();
         ui._settingsPrefab = Prefab("Settings");
         Wire(ui._settingsPrefab.AddComponent<UISettingsController>(), "_graphicsSlider", "_googleSignInSlider", "_powerUpSlider", "_facebookSignInSlider", "_soundsVoumeSlider", "_musicVolumeSlider");
         foreach (UIOnOff onOff in ui._settingsPrefab.GetComponentsInChildren<UIOnOff>(true))
@@ -523,8 +510,7 @@ public class OnlineTests : GameTest
     private static GameObject Prefab(string name, params Type[] components)
     {
         GameObject prefab = Host.NewPrefab(name);
-        prefab.AddComponent<SoundEffectManager>();
-        prefab.GetComponent<AudioSource>().clip = AudioClip.Create("Click", 4410, 1, 44100, false);
+        ClickSound(prefab);
         foreach (Type component in components)
         {
             prefab.AddComponent(component);
@@ -542,16 +528,5 @@ public class OnlineTests : GameTest
             SetField(component, field, type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.GetComponent(type));
         }
         return component;
-    }
-
-    private static GameObject Child(GameObject parent, string name, params Type[] components)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.parent = parent.transform;
-        foreach (Type component in components)
-        {
-            child.AddComponent(component);
-        }
-        return child;
     }
 }

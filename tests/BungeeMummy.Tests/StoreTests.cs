@@ -304,23 +304,10 @@ public class StoreTests : GameTest
         return DataManager.Instance.Achievements.AchievementsDataList.Find(data => data.Achievement == achievement).State;
     }
 
-    private static GameObject Node(GameObject parent, string name, string tag = "Untagged")
-    {
-        GameObject node = new GameObject(name);
-        node.tag = tag;
-        node.transform.parent = parent == null ? null : parent.transform;
-        return node;
-    }
-
-    private static UILabel NewLabel(GameObject parent, string name)
-    {
-        return Node(parent, name).AddComponent<UILabel>();
-    }
-
     private static UIButton Button(GameObject parent, string name)
     {
-        GameObject button = Node(parent, name);
-        NewLabel(button, "Label");
+        GameObject button = Child(parent, name);
+        Add<UILabel>(button, "Label");
         return button.AddComponent<UIButton>();
     }
 
@@ -334,17 +321,12 @@ public class StoreTests : GameTest
         return root.FindChild(name).GetComponent<UILabel>().text;
     }
 
-    private static SoundEffectManager Sound(GameObject on)
-    {
-        on.AddComponent<AudioSource>().clip = AudioClip.Create("Click", 2205, 1, 44100, false);
-        return on.AddComponent<SoundEffectManager>();
-    }
-
     private static GameObject Phero(string tag, GameObject parent = null)
     {
-        GameObject phero = Node(parent, "Phero", tag);
-        Node(phero, "Body").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
-        Node(phero, "Centre", "ItemEquipmentLocationCentre");
+        GameObject phero = Child(parent, "Phero");
+        phero.tag = tag;
+        Child(phero, "Body").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+        Child(phero, "Centre").tag = "ItemEquipmentLocationCentre";
         if (parent == null)
         {
             phero.AddComponent<Rigidbody>();
@@ -355,13 +337,14 @@ public class StoreTests : GameTest
 
     private static GameObject Madu(string tag, GameObject parent = null)
     {
-        GameObject madu = Node(parent, "Madu", tag);
-        Node(madu, "MaduBody").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
-        GameObject lamp = Node(madu, "Lamp");
-        Node(lamp, "Flame");
+        GameObject madu = Child(parent, "Madu");
+        madu.tag = tag;
+        Child(madu, "MaduBody").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+        GameObject lamp = Child(madu, "Lamp");
+        Child(lamp, "Flame");
         lamp.AddComponent<MeshRenderer>();
         lamp.AddComponent<CapsuleCollider>();
-        Node(madu, "Centre", "ItemEquipmentLocationCentre");
+        Child(madu, "Centre").tag = "ItemEquipmentLocationCentre";
         return madu;
     }
 
@@ -378,7 +361,7 @@ public class StoreTests : GameTest
         foreach (string name in new[] { "doubleLengthBandage", "featherFall", "stunBandage", "armour", "floatingBalloon", "maduFly", "strongBandage" })
             SetField(ui, "_" + name + "Button", Button(bar, name));
         ui._disabledButtons = new List<UIButton>();
-        ui._powerupSound = Sound(Node(bar, "PowerupSound"));
+        ui._powerupSound = ClickSound(Child(bar, "PowerupSound"));
         bar.SetActive(true);
         return ui;
     }
@@ -406,7 +389,7 @@ public class StoreTests : GameTest
         skins._metalSkinPrefab = metal.gameObject;
         AstronautSkin astronaut = SkinPrefab<AstronautSkin>("AstronautSkin");
         astronaut._maduUfoPrefab = Host.NewPrefab("Ufo");
-        Node(astronaut._maduUfoPrefab, "Light").AddComponent<Light>();
+        Child(astronaut._maduUfoPrefab, "Light").AddComponent<Light>();
         astronaut._maduUfoStorePrefab = astronaut._maduUfoPrefab;
         skins._astronautPrefab = astronaut.gameObject;
     }
@@ -422,29 +405,10 @@ public class StoreTests : GameTest
 
     private static UIController UiRoot()
     {
-        Node(null, "UICamera", "MainUICamera").AddComponent<Camera>();
-        NewLabel(null, "TotalScarabs").gameObject.AddComponent<TotalScarabsUI>();
-        GameObject root = new GameObject("UI Root");
-        root.SetActive(false);
-        UIController ui = root.AddComponent<UIController>();
-        ui._messagePrefab = Host.NewPrefab("Message");
-        GameObject text = Node(ui._messagePrefab, "Text");
-        text.AddComponent<UILabel>();
-        text.AddComponent<TweenAlpha>();
-        ui._messagePrefab.AddComponent<UIMessageHandler>();
-        ui._dialogBoxPrefab = Host.NewPrefab("DialogBox");
-        NewLabel(ui._dialogBoxPrefab, "TitleText");
-        NewLabel(ui._dialogBoxPrefab, "BodyText");
-        GameObject grid = Node(ui._dialogBoxPrefab, "Buttons");
-        foreach (string name in new[] { "OK", "OKOnly", "Cancel" })
-            Button(grid, name);
-        grid.AddComponent<UIGrid>();
-        Sound(ui._dialogBoxPrefab);
-        ui._dialogBoxPrefab.AddComponent<UIDialogBoxHandler>();
-        ui._settingsPrefab = Host.NewPrefab("Settings");
-        ui._activityIndicatorPrefab = Host.NewPrefab("ActivityIndicator");
+        Add<UILabel>(null, "TotalScarabs").gameObject.AddComponent<TotalScarabsUI>();
+        UIController ui = NewUIRoot();
         ui._storePrefab = StorePrefab();
-        root.SetActive(true);
+        ui.gameObject.SetActive(true);
         return ui;
     }
 
@@ -455,54 +419,54 @@ public class StoreTests : GameTest
         foreach (UIButton tab in tabs)
             tab.gameObject.AddComponent<UISprite>().color = tab == tabs[0] ? new Color(1f, 1f, 1f, 1f) : new Color(0.73f, 0.73f, 0.73f, 1f);
 
-        GameObject powerups = Node(store, "PowerupsPanel");
-        GameObject grid = Node(powerups, "Grid");
-        GameObject item = Node(grid, "FeatherFall");
-        NewLabel(item, "PackSize");
+        GameObject powerups = Child(store, "PowerupsPanel");
+        GameObject grid = Child(powerups, "Grid");
+        GameObject item = Child(grid, "FeatherFall");
+        Add<UILabel>(item, "PackSize");
         item.AddComponent<UISprite>();
         StorePowerupItem powerup = item.AddComponent<StorePowerupItem>();
         powerup._item = Items.FeatherFall;
         powerup._title = "Feather Fall";
         powerup._price = 100;
         powerup._packSize = 3;
-        powerup._titleLabel = NewLabel(powerups, "PowerupTitle");
-        powerup._descrptionLabel = powerup._priceLabel = NewLabel(powerups, "Price");
-        powerup._currentAmount = NewLabel(powerups, "Amount");
+        powerup._titleLabel = Add<UILabel>(powerups, "PowerupTitle");
+        powerup._descrptionLabel = powerup._priceLabel = Add<UILabel>(powerups, "Price");
+        powerup._currentAmount = Add<UILabel>(powerups, "Amount");
         grid.AddComponent<UICenterOnChild>();
         powerups.AddComponent<UISpriteAnimation>();
         UIStorePowerupHandler powerupHandler = powerups.AddComponent<UIStorePowerupHandler>();
         powerupHandler._grid = grid;
-        powerupHandler._buyingSound = Sound(Node(powerups, "BuySound"));
+        powerupHandler._buyingSound = ClickSound(Child(powerups, "BuySound"));
 
-        GameObject skins = Node(store, "SkinsPanel");
-        GameObject skinGrid = Node(skins, "Grid");
-        GameObject skinItem = Node(skinGrid, "Metal");
+        GameObject skins = Child(store, "SkinsPanel");
+        GameObject skinGrid = Child(skins, "Grid");
+        GameObject skinItem = Child(skinGrid, "Metal");
         StoreSkinItem skin = skinItem.AddComponent<StoreSkinItem>();
-        skin._selectButton = Node(skinItem, "Select");
-        skin._buyButton = Node(skinItem, "Buy");
-        skin._selectedIcon = Node(skinItem, "Selected");
+        skin._selectButton = Child(skinItem, "Select");
+        skin._buyButton = Child(skinItem, "Buy");
+        skin._selectedIcon = Child(skinItem, "Selected");
         skin._selectedIcon.SetActive(false);
         skinItem.AddComponent<UISprite>();
         skin._item = Items.MetalSkin;
         skin._skin = Skins.MetalSkin;
         skin._title = "Metal";
         skin._price = 500;
-        skin._titleLabel = skin._descrptionLabel = skin._priceLabel = NewLabel(skins, "SkinText");
+        skin._titleLabel = skin._descrptionLabel = skin._priceLabel = Add<UILabel>(skins, "SkinText");
         skinGrid.AddComponent<UICenterOnChild>();
         UIStoreSkinHandler skinHandler = skins.AddComponent<UIStoreSkinHandler>();
         skinHandler._grid = skinGrid;
         skinHandler._phero = Phero("Untagged", skins);
         skinHandler._madu = Madu("Untagged", skins);
-        skinHandler._buyingSound = Sound(Node(skins, "BuySound"));
+        skinHandler._buyingSound = ClickSound(Child(skins, "BuySound"));
 
-        GameObject bundle = Node(store, "SmallBundle");
+        GameObject bundle = Child(store, "SmallBundle");
         StoreBundleItem bundleItem = bundle.AddComponent<StoreBundleItem>();
-        bundleItem._name = NewLabel(bundle, "Name");
-        bundleItem._scarabAmountLabel = NewLabel(bundle, "ScarabAmount");
-        bundleItem._priceLabel = NewLabel(bundle, "Price");
-        Node(store, "FreePanel").AddComponent<UIStoreEarnHandler>();
+        bundleItem._name = Add<UILabel>(bundle, "Name");
+        bundleItem._scarabAmountLabel = Add<UILabel>(bundle, "ScarabAmount");
+        bundleItem._priceLabel = Add<UILabel>(bundle, "Price");
+        Child(store, "FreePanel").AddComponent<UIStoreEarnHandler>();
 
-        Sound(store);
+        ClickSound(store);
         UIStoreHandler handler = store.AddComponent<UIStoreHandler>();
         handler._powerupsTab = tabs[0];
         handler._skinsTab = tabs[1];

@@ -25,31 +25,19 @@ public class SwingTests : GameTest
         _camera.AddComponent<Camera>();
         _camera.transform.position = new Vector3(0f, 0f, -10f);
 
-        GameObject bandagePrefab = Host.NewPrefab("Bandage");
-        GameObject endPoint = new GameObject("EndPoint");
-        endPoint.transform.parent = bandagePrefab.transform;
-        GameObject touchEffect = new GameObject("TouchEffect");
-        touchEffect.transform.parent = bandagePrefab.transform;
-        endPoint.AddComponent<Rigidbody>();
-        endPoint.AddComponent<SphereCollider>();
-        endPoint.AddComponent<BandageEndPoint>();
-        endPoint.AddComponent<HitObject>();
-        touchEffect.AddComponent<ParticleSystem>();
-        bandagePrefab.AddComponent<LineRenderer>();
-        bandagePrefab.AddComponent<Bandage>();
         GameObject cutEffectPrefab = Host.NewPrefab("CutEffect");
         cutEffectPrefab.AddComponent<ParticleSystem>();
 
         _player = new GameObject("Player");
         _player.tag = "Player";
         _player.SetActive(false);
-        new GameObject("BandagePoint").transform.parent = _player.transform;
+        Child(_player, "BandagePoint");
         _player.AddComponent<Rigidbody>();
         _player.AddComponent<SphereCollider>();
         _player.AddComponent<SphereCollider>().isTrigger = true;
         _player.AddComponent<PanGesture>();
         _bandages = _player.AddComponent<BandageManager>();
-        _bandages._bandagePrefab = bandagePrefab;
+        _bandages._bandagePrefab = BandagePrefab();
         _slingshot = _player.AddComponent<SlingshotHandler>();
         _player.AddComponent<BandageCutter>()._cutEffectPrefab = cutEffectPrefab;
         _player.AddComponent<ActionManager>();
@@ -283,23 +271,8 @@ public class SwingTests : GameTest
     public void CartPulledByBandageForbidsSlingshotUntilItStops()
     {
         BuildLevel();
-        GameObject cartObject = new GameObject("Cart");
-        cartObject.SetActive(false);
-        GameObject body = new GameObject("Body");
-        body.transform.parent = cartObject.transform;
-        body.transform.localPosition = new Vector3(3f, 4f, 0f);
-        body.AddComponent<BoxCollider>();
-        body.AddComponent<Rigidbody>();
-        body.AddComponent<OnCollider>();
-        GameObject wheel = new GameObject("Wheel");
-        wheel.transform.parent = cartObject.transform;
-        wheel.AddComponent<Rigidbody>().isKinematic = true;
-        Cart cart = cartObject.AddComponent<Cart>();
-        cartObject.AddComponent<AnimateObject>();
-        cart._cart = body;
-        cart._wheel = wheel;
-        cart._layer = -1;
-        cartObject.SetActive(true);
+        Cart cart = NewCart(new Vector3(3f, 4f, 0f));
+        GameObject cartObject = cart.gameObject, body = cart._cart, wheel = cart._wheel;
 
         TapAndStick(-3f, 4f);
         Bandage hook = Tap(3f, 4f);

@@ -87,7 +87,7 @@ public class UiMiscTests : GameTest
         UISprite sprite = Child(chooser, "Animation").AddComponent<UISprite>();
         sprite.atlas = Atlas("tutorial1_frame01", "tutorial1_frame02", "tutorial3_frame01", "tutorial3_frame02");
         UISpriteAnimation animation = sprite.gameObject.AddComponent<UISpriteAnimation>();
-        AddClickSound(chooser);
+        ClickSound(chooser);
         UITutorialChooserHandler handler = chooser.AddComponent<UITutorialChooserHandler>();
         chooser.SetActive(true);
         Host.Step();
@@ -419,49 +419,10 @@ public class UiMiscTests : GameTest
         {
             NewObject("GameManager", true, typeof(GameManager));
         }
-        GameObject uiCamera = new GameObject("UICamera");
-        uiCamera.tag = "MainUICamera";
-        uiCamera.AddComponent<Camera>();
-
-        GameObject root = NewObject("UI Root", false, typeof(UIController));
-        UIController ui = root.GetComponent<UIController>();
-        ui._dialogBoxPrefab = DialogPrefab();
-        ui._messagePrefab = MessagePrefab();
+        UIController ui = NewUIRoot();
         ui._tutorialPrefab = TutorialPrefab();
-        ui._settingsPrefab = Host.NewPrefab("Settings");
-        ui._activityIndicatorPrefab = Host.NewPrefab("ActivityIndicator");
-        root.SetActive(true);
+        ui.gameObject.SetActive(true);
         return ui;
-    }
-
-    private static GameObject DialogPrefab()
-    {
-        GameObject prefab = Host.NewPrefab("DialogBox");
-        Child(prefab, "TitleText").AddComponent<UILabel>();
-        Child(prefab, "BodyText").AddComponent<UILabel>();
-        GameObject grid = Child(prefab, "Buttons");
-        foreach (string name in new[] { "OK", "OKOnly", "Cancel" })
-        {
-            GameObject button = Child(grid, name);
-            Child(button, "Label").AddComponent<UILabel>();
-            button.AddComponent<UIButton>();
-        }
-        grid.AddComponent<UIGrid>();
-        AddClickSound(prefab);
-        prefab.AddComponent<UIDialogBoxHandler>();
-        return prefab;
-    }
-
-    private static GameObject MessagePrefab()
-    {
-        GameObject prefab = Host.NewPrefab("Message");
-        GameObject label = Child(prefab, "Text");
-        label.AddComponent<UILabel>();
-        TweenAlpha fade = label.AddComponent<TweenAlpha>();
-        fade.to = 0f;
-        fade.duration = 1f;
-        prefab.AddComponent<UIMessageHandler>();
-        return prefab;
     }
 
     private static GameObject TutorialPrefab()
@@ -471,24 +432,11 @@ public class UiMiscTests : GameTest
         UISprite sprite = animation.AddComponent<UISprite>();
         animation.AddComponent<UISpriteAnimation>();
         UILabel title = Child(prefab, "Title").AddComponent<UILabel>();
-        AddClickSound(prefab);
+        ClickSound(prefab);
         UITutorialHandler handler = prefab.AddComponent<UITutorialHandler>();
         handler._sprite = sprite;
         handler._titleLabel = title;
         return prefab;
-    }
-
-    private static void AddClickSound(GameObject gameObject)
-    {
-        gameObject.AddComponent<SoundEffectManager>();
-        gameObject.GetComponent<AudioSource>().clip = AudioClip.Create("Click", 4410, 1, 44100, false);
-    }
-
-    private static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.parent = parent.transform;
-        return child;
     }
 
     private static GameObject Body(string name, string layer)
