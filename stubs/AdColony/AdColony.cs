@@ -20,15 +20,11 @@ public class AdColony
     public static V4VCResultDelegate OnV4VCResult;
     public static AdAvailabilityChangeDelegate OnAdAvailabilityChange;
 
-    private static string _appVersion;
-    private static string _appId;
     private static readonly HashSet<string> _configuredZones = new HashSet<string>();
     private static readonly Dictionary<string, Queue<Video>> _videos = new Dictionary<string, Queue<Video>>();
 
     public static void Configure(string app_version, string app_id, params string[] zone_ids)
     {
-        _appVersion = app_version;
-        _appId = app_id;
         foreach (var zoneId in zone_ids)
         {
             if (_configuredZones.Add(zoneId) && NextVideo(zoneId) != null && OnAdAvailabilityChange != null)
@@ -44,16 +40,6 @@ public class AdColony
     public static bool IsV4VCAvailable(string zone_id)
     {
         return IsVideoAvailable(zone_id) && NextVideo(zone_id).IsV4VC;
-    }
-
-    public static int GetV4VCAmount(string zone_id)
-    {
-        return IsV4VCAvailable(zone_id) ? NextVideo(zone_id).CurrencyAmount : 0;
-    }
-
-    public static string GetV4VCName(string zone_id)
-    {
-        return IsV4VCAvailable(zone_id) ? NextVideo(zone_id).CurrencyName : string.Empty;
     }
 
     public static bool ShowVideoAd(string zone_id)
@@ -92,8 +78,6 @@ public class AdColony
         OnVideoFinished = null;
         OnV4VCResult = null;
         OnAdAvailabilityChange = null;
-        _appVersion = null;
-        _appId = null;
         _configuredZones.Clear();
         _videos.Clear();
     }

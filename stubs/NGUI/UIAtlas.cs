@@ -11,20 +11,4 @@ public class UIAtlas : MonoBehaviour
         get { return mSprites; }
         set { mSprites = value; }
     }
-
-    public UISpriteData GetSprite(string name)
-    {
-        if (string.IsNullOrEmpty(name))
-        {
-            return null;
-        }
-        foreach (UISpriteData sprite in mSprites)
-        {
-            if (sprite != null && sprite.name == name)
-            {
-                return sprite;
-            }
-        }
-        return null;
-    }
 }

@@ -3,16 +3,10 @@ using UnityEngine;
 
 public class UICenterOnChild : MonoBehaviour
 {
-    private GameObject mCenteredObject;
-
     public GameObject centeredObject
     {
         get
         {
-            if (mCenteredObject != null && mCenteredObject.activeInHierarchy && mCenteredObject.transform.parent == transform)
-            {
-                return mCenteredObject;
-            }
             Transform t = transform;
             for (int i = 0; i < t.childCount; ++i)
             {
@@ -24,10 +18,5 @@ public class UICenterOnChild : MonoBehaviour
             }
             return null;
         }
-    }
-
-    public void CenterOn(Transform target)
-    {
-        mCenteredObject = target != null ? target.gameObject : null;
     }
 }

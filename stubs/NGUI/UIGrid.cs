@@ -9,17 +9,8 @@ public class UIGrid : MonoBehaviour
     public float cellHeight = 200f;
     public bool hideInactive = false;
 
-    private bool mReposition;
-
-    public bool repositionNow
-    {
-        get { return mReposition; }
-        set { mReposition = value; }
-    }
-
     public void Reposition()
     {
-        mReposition = false;
         List<Transform> children = new List<Transform>();
         Transform t = transform;
         for (int i = 0; i < t.childCount; ++i)
@@ -41,14 +32,6 @@ public class UIGrid : MonoBehaviour
                 x = 0;
                 ++y;
             }
-        }
-    }
-
-    protected void Update()
-    {
-        if (mReposition)
-        {
-            Reposition();
         }
     }
 }

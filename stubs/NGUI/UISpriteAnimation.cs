@@ -14,12 +14,6 @@ public class UISpriteAnimation : MonoBehaviour
     private bool mActive = true;
     private List<string> mSpriteNames = new List<string>();
 
-    public int framesPerSecond
-    {
-        get { return mFPS; }
-        set { mFPS = value; }
-    }
-
     public string namePrefix
     {
         get { return mPrefix; }
@@ -37,11 +31,6 @@ public class UISpriteAnimation : MonoBehaviour
     {
         get { return mLoop; }
         set { mLoop = value; }
-    }
-
-    public bool isPlaying
-    {
-        get { return mActive; }
     }
 
     protected void Start()
@@ -93,16 +82,6 @@ public class UISpriteAnimation : MonoBehaviour
             }
             mSpriteNames.Sort();
         }
-    }
-
-    public void Play()
-    {
-        mActive = true;
-    }
-
-    public void Pause()
-    {
-        mActive = false;
     }
 
     public void ResetToBeginning()

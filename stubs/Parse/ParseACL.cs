@@ -50,20 +50,10 @@ namespace Parse
             return userId != null && _read.TryGetValue(userId, out allowed) && allowed;
         }
 
-        public bool GetReadAccess(ParseUser user)
-        {
-            return user != null && GetReadAccess(user.ObjectId);
-        }
-
         public bool GetWriteAccess(string userId)
         {
             bool allowed;
             return userId != null && _write.TryGetValue(userId, out allowed) && allowed;
-        }
-
-        public bool GetWriteAccess(ParseUser user)
-        {
-            return user != null && GetWriteAccess(user.ObjectId);
         }
 
         internal ParseACL Clone()

@@ -3,13 +3,6 @@ namespace Parse
 {
     public static class ParseClient
     {
-        public static string ApplicationId { get; private set; }
-
-        public static void Initialize(string applicationId, string dotnetKey)
-        {
-            ApplicationId = applicationId;
-        }
-
         public static void SetServerReachable(bool reachable)
         {
             ParseStore.Reachable = reachable;

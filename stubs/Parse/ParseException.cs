@@ -7,23 +7,13 @@ namespace Parse
     {
         public enum ErrorCode
         {
-            OtherCause = -1,
-            InternalServerError = 1,
             ConnectionFailed = 100,
             ObjectNotFound = 101,
             InvalidQuery = 102,
-            InvalidClassName = 103,
-            MissingObjectId = 104,
-            InvalidKeyName = 105,
-            InvalidPointer = 106,
-            IncorrectType = 111,
             UsernameMissing = 200,
             PasswordMissing = 201,
             UsernameTaken = 202,
             EmailTaken = 203,
-            EmailMissing = 204,
-            EmailNotFound = 205,
-            SessionMissing = 206,
             MustCreateUserThroughSignup = 207
         }
 

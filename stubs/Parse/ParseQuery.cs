@@ -44,24 +44,9 @@ namespace Parse
             _limit = limit;
         }
 
-        public string ClassName
-        {
-            get { return _className; }
-        }
-
         public ParseQuery<T> WhereEqualTo(string key, object value)
         {
             return Where(key, stored => ParseStore.ValuesEqual(stored, value));
-        }
-
-        public ParseQuery<T> WhereNotEqualTo(string key, object value)
-        {
-            return Where(key, stored => !ParseStore.ValuesEqual(stored, value));
-        }
-
-        public ParseQuery<T> WhereGreaterThan(string key, object value)
-        {
-            return Where(key, stored => stored != null && ParseStore.Compare(stored, value) > 0);
         }
 
         public ParseQuery<T> WhereGreaterThanOrEqualTo(string key, object value)
@@ -74,65 +59,9 @@ namespace Parse
             return Where(key, stored => stored != null && ParseStore.Compare(stored, value) < 0);
         }
 
-        public ParseQuery<T> WhereLessThanOrEqualTo(string key, object value)
-        {
-            return Where(key, stored => stored != null && ParseStore.Compare(stored, value) <= 0);
-        }
-
-        public ParseQuery<T> WhereContainedIn<TIn>(string key, IEnumerable<TIn> values)
-        {
-            var list = values.Cast<object>().ToList();
-            return Where(key, stored => list.Any(value => ParseStore.ValuesEqual(stored, value)));
-        }
-
-        public ParseQuery<T> WhereNotContainedIn<TIn>(string key, IEnumerable<TIn> values)
-        {
-            var list = values.Cast<object>().ToList();
-            return Where(key, stored => !list.Any(value => ParseStore.ValuesEqual(stored, value)));
-        }
-
-        public ParseQuery<T> WhereExists(string key)
-        {
-            return new ParseQuery<T>(this, record => Has(record, key), null, _skip, _limit);
-        }
-
-        public ParseQuery<T> WhereDoesNotExist(string key)
-        {
-            return new ParseQuery<T>(this, record => !Has(record, key), null, _skip, _limit);
-        }
-
-        public ParseQuery<T> WhereStartsWith(string key, string prefix)
-        {
-            return Where(key, stored => stored is string && ((string)stored).StartsWith(prefix, StringComparison.Ordinal));
-        }
-
-        public ParseQuery<T> WhereMatches(string key, string pattern)
-        {
-            return Where(key, stored => stored is string && Regex.IsMatch((string)stored, pattern));
-        }
-
-        public ParseQuery<T> OrderBy(string key)
-        {
-            return new ParseQuery<T>(this, null, new List<KeyValuePair<string, bool>> { new KeyValuePair<string, bool>(key, false) }, _skip, _limit);
-        }
-
         public ParseQuery<T> OrderByDescending(string key)
         {
             return new ParseQuery<T>(this, null, new List<KeyValuePair<string, bool>> { new KeyValuePair<string, bool>(key, true) }, _skip, _limit);
-        }
-
-        public ParseQuery<T> ThenBy(string key)
-        {
-            var orderings = new List<KeyValuePair<string, bool>>(_orderings);
-            orderings.Add(new KeyValuePair<string, bool>(key, false));
-            return new ParseQuery<T>(this, null, orderings, _skip, _limit);
-        }
-
-        public ParseQuery<T> ThenByDescending(string key)
-        {
-            var orderings = new List<KeyValuePair<string, bool>>(_orderings);
-            orderings.Add(new KeyValuePair<string, bool>(key, true));
-            return new ParseQuery<T>(this, null, orderings, _skip, _limit);
         }
 
         public ParseQuery<T> Skip(int count)
@@ -204,19 +133,6 @@ namespace Parse
             return new ParseQuery<T>(this, record => record.ObjectId == objectId, null, 0, -1).FirstAsync();
         }
 
-        internal ParseQuery<T> WhereRelatedTo(ParseObject parent, string key)
-        {
-            string parentClassName = parent.ClassName;
-            string parentId = parent.ObjectId;
-            return new ParseQuery<T>(this, record =>
-            {
-                var parentRecord = ParseStore.Find(parentClassName, parentId);
-                object stored;
-                var relation = parentRecord != null && parentRecord.Fields.TryGetValue(key, out stored) ? stored as ParseStoredRelation : null;
-                return relation != null && relation.ObjectIds.Contains(record.ObjectId);
-            }, null, _skip, _limit);
-        }
-
         private ParseQuery<T> Where(string key, Func<object, bool> test)
         {
             return new ParseQuery<T>(this, record => test(ValueOf(record, key)), null, _skip, _limit);
@@ -250,11 +166,6 @@ namespace Parse
             var parseObject = ParseStore.Instantiate(_className, typeof(T));
             parseObject.LoadFrom(record);
             return (T)parseObject;
-        }
-
-        private static bool Has(ParseStoredObject record, string key)
-        {
-            return key == "objectId" || key == "createdAt" || key == "updatedAt" || record.Fields.ContainsKey(key) && record.Fields[key] != null;
         }
 
         private static object ValueOf(ParseStoredObject record, string key)

@@ -10,7 +10,6 @@ namespace Parse
 {
     internal sealed class ParseStoredObject
     {
-        public string ClassName;
         public string ObjectId;
         public DateTime CreatedAt;
         public DateTime UpdatedAt;
@@ -94,17 +93,9 @@ namespace Parse
             } while (objects.ContainsKey(objectId));
 
             var now = DateTime.UtcNow;
-            var record = new ParseStoredObject { ClassName = className, ObjectId = objectId, CreatedAt = now, UpdatedAt = now, Sequence = ++_sequence };
+            var record = new ParseStoredObject { ObjectId = objectId, CreatedAt = now, UpdatedAt = now, Sequence = ++_sequence };
             objects[objectId] = record;
             return record;
-        }
-
-        public static void Remove(ParseStoredObject record)
-        {
-            Reach();
-            Dictionary<string, ParseStoredObject> objects;
-            if (_classes.TryGetValue(record.ClassName, out objects))
-                objects.Remove(record.ObjectId);
         }
 
         public static void Reach()

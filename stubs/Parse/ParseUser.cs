@@ -44,17 +44,6 @@ namespace Parse
             set { _password = value; }
         }
 
-        public string SessionToken { get; private set; }
-
-        public bool IsAuthenticated
-        {
-            get
-            {
-                var current = CurrentUser;
-                return SessionToken != null && current != null && current.ObjectId == ObjectId;
-            }
-        }
-
         public Task SignUpAsync()
         {
             try
@@ -87,7 +76,6 @@ namespace Parse
                         SetStoredACL(acl.Clone());
                     }
 
-                    SessionToken = "r:" + ObjectId;
                     _currentUser = this;
                 }
                 return Task.CompletedTask;
@@ -110,7 +98,6 @@ namespace Parse
 
                     var user = (ParseUser)ParseStore.Instantiate("_User", typeof(ParseUser));
                     user.LoadFrom(record);
-                    user.SessionToken = "r:" + record.ObjectId;
                     _currentUser = user;
                     return Task.FromResult(user);
                 }
@@ -125,16 +112,8 @@ namespace Parse
         {
             lock (ParseStore.Sync)
             {
-                if (_currentUser != null)
-                    _currentUser.SessionToken = null;
                 _currentUser = null;
             }
-        }
-
-        public static Task LogOutAsync()
-        {
-            LogOut();
-            return Task.CompletedTask;
         }
 
         internal static void ClearCurrentUser()

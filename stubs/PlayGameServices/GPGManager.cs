@@ -19,13 +19,6 @@ public static class GPGManager
 			handler(playerId);
 	}
 
-	internal static void OnAuthenticationFailed(string error)
-	{
-		var handler = authenticationFailedEvent;
-		if (handler != null)
-			handler(error);
-	}
-
 	internal static void OnLoadCloudDataForKeySucceeded(int key, string data)
 	{
 		var handler = loadCloudDataForKeySucceededEvent;

@@ -8,7 +8,6 @@ public static class PlayGameServices
 {
 	private class PlayerRecord
 	{
-		public string Name;
 		public readonly Dictionary<int, string> StateData = new Dictionary<int, string>();
 		public readonly Dictionary<int, string> CloudData = new Dictionary<int, string>();
 		public List<GPGAchievementMetadata> Achievements;
@@ -17,14 +16,12 @@ public static class PlayGameServices
 	private const int CLOUD_KEY_COUNT = 4;
 	private const string ACHIEVEMENTS_FILE = "achievements.json";
 	private const string DEFAULT_PLAYER_ID = "112233445566778899001";
-	private const string DEFAULT_PLAYER_NAME = "Bungee Player";
 
 	private static readonly object _sync = new object();
 	private static readonly Dictionary<string, PlayerRecord> _players = new Dictionary<string, PlayerRecord>();
 	private static List<GPGAchievementMetadata> _definitions;
 	private static List<GPGAchievementMetadata> _loadedMetadata = new List<GPGAchievementMetadata>();
 	private static string _playerId = DEFAULT_PLAYER_ID;
-	private static string _playerName = DEFAULT_PLAYER_NAME;
 	private static bool _signedIn;
 
 	public static void authenticate()
@@ -34,7 +31,6 @@ public static class PlayGameServices
 		{
 			_signedIn = true;
 			playerId = _playerId;
-			CurrentPlayer().Name = _playerName;
 			ReloadMetadata();
 		}
 		GPGManager.OnAuthenticationSucceeded(playerId);
@@ -62,7 +58,7 @@ public static class PlayGameServices
 			if (!_signedIn)
 				return new GPGPlayerInfo();
 
-			return new GPGPlayerInfo { playerId = _playerId, name = _playerName };
+			return new GPGPlayerInfo { playerId = _playerId };
 		}
 	}
 
@@ -198,24 +194,12 @@ public static class PlayGameServices
 			GPGManager.OnIncrementAchievementSucceeded(achievementId, newlyUnlocked);
 	}
 
-	public static void SetLocalPlayer(string playerId, string name)
-	{
-		lock (_sync)
-		{
-			_playerId = playerId;
-			_playerName = name;
-			_signedIn = false;
-			_loadedMetadata = new List<GPGAchievementMetadata>();
-		}
-	}
-
 	public static void ResetStandIn()
 	{
 		lock (_sync)
 		{
 			_players.Clear();
 			_playerId = DEFAULT_PLAYER_ID;
-			_playerName = DEFAULT_PLAYER_NAME;
 			_signedIn = false;
 			_loadedMetadata = new List<GPGAchievementMetadata>();
 		}
@@ -227,7 +211,6 @@ public static class PlayGameServices
 		if (!_players.TryGetValue(_playerId, out player))
 		{
 			player = new PlayerRecord();
-			player.Name = _playerName;
 			player.Achievements = Definitions().ConvertAll(metadata => metadata.Clone());
 			_players[_playerId] = player;
 		}

@@ -4,10 +4,6 @@ namespace Unibill.Impl
     public enum BillingPlatform
     {
         GooglePlay,
-        AmazonAppStore,
-        AppleAppStore,
-        MacAppStore,
-        WindowsPhone8,
-        UnityEditor
+        AmazonAppStore
     }
 }

@@ -20,11 +20,6 @@ public class Unibiller
         get { return Unibill.Impl.BillingPlatform.GooglePlay; }
     }
 
-    public static PurchasableItem[] AllPurchasableItems
-    {
-        get { return _items; }
-    }
-
     public static void Initialise()
     {
         _items = UnibillInventory.CreateItems();
@@ -36,12 +31,6 @@ public class Unibiller
     public static PurchasableItem GetPurchasableItemById(string id)
     {
         return _items.FirstOrDefault(item => item.Id == id);
-    }
-
-    public static int GetPurchaseCount(PurchasableItem item)
-    {
-        int count;
-        return item != null && _purchaseCounts.TryGetValue(item.Id, out count) ? count : 0;
     }
 
     public static void initiatePurchase(string purchasableId)

@@ -8,12 +8,6 @@ namespace UnityEngine
     {
         private readonly string _path;
 
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            _path = className;
-            Host.AndroidCalls.Add("new " + className + "(" + Join(args) + ")");
-        }
-
         internal AndroidJavaObject(string path, bool record)
         {
             _path = path;

@@ -12,11 +12,6 @@ namespace UnityEngine
             SetBool(name, true);
         }
 
-        public void ResetTrigger(string name)
-        {
-            SetBool(name, false);
-        }
-
         public void SetBool(string name, bool value)
         {
             _trueParameters.Remove(name);

@@ -22,8 +22,6 @@ namespace UnityEngine
 
         public static string loadedLevelName { get { return World.LevelName; } }
 
-        public static int loadedLevel { get { return World.LevelIndex; } }
-
         public static void LoadLevel(string name)
         {
             AsyncOperation op = new AsyncOperation();

@@ -8,7 +8,6 @@ namespace UnityEngine
         }
 
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
 
@@ -17,7 +16,6 @@ namespace UnityEngine
             AudioClip clip = new AudioClip();
             clip.name = name;
             clip.samples = lengthSamples;
-            clip.channels = channels;
             clip.frequency = frequency;
             return clip;
         }

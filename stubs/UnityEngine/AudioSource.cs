@@ -44,18 +44,5 @@ namespace UnityEngine
             _playing = false;
             _oneShotEnd = float.NegativeInfinity;
         }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-            PlayOneShot(clip, 1f);
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip != null)
-            {
-                _oneShotEnd = Math.Max(_oneShotEnd, Time.realtimeSinceStartup + clip.length);
-            }
-        }
     }
 }

@@ -5,12 +5,10 @@ namespace UnityEngine
     {
         public Camera()
         {
-            fieldOfView = 60f;
             orthographicSize = 5f;
         }
 
         public float depth { get; set; }
-        public float fieldOfView { get; set; }
         public float orthographicSize { get; set; }
 
         public static Camera main

@@ -11,12 +11,11 @@ namespace UnityEngine
             _collider = collider;
             if (contacts == null || contacts.Length == 0)
             {
-                contacts = new[] { new ContactPoint(collider.bounds.center, new Vector3(0f, 0f, 0f), null, collider) };
+                contacts = new[] { new ContactPoint(collider.bounds.center, collider) };
             }
             _contacts = contacts;
         }
 
-        public Collider collider { get { return _collider; } }
         public Rigidbody rigidbody { get { return _collider.attachedRigidbody; } }
         public GameObject gameObject { get { Rigidbody body = rigidbody; return body != null ? body.gameObject : _collider.gameObject; } }
         public Transform transform { get { Rigidbody body = rigidbody; return body != null ? body.transform : _collider.transform; } }

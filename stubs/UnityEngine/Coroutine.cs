@@ -18,7 +18,6 @@ namespace UnityEngine
         }
 
         internal readonly MonoBehaviour Owner;
-        internal readonly IEnumerator Routine;
         internal bool Done;
         internal WaitKind Kind;
         internal int ReadyFrame;
@@ -31,7 +30,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Owner = owner;
-            Routine = routine;
             _stack.Push(routine);
         }
 

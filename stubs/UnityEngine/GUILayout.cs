@@ -3,13 +3,8 @@ namespace UnityEngine
 {
     public sealed class GUILayoutOption
     {
-        internal readonly string Kind;
-        internal readonly float Value;
-
-        internal GUILayoutOption(string kind, float value)
+        internal GUILayoutOption()
         {
-            Kind = kind;
-            Value = value;
         }
     }
 
@@ -22,7 +17,7 @@ namespace UnityEngine
 
         public static GUILayoutOption Height(float height)
         {
-            return new GUILayoutOption("Height", height);
+            return new GUILayoutOption();
         }
 
         public static string TextField(string text, params GUILayoutOption[] options)

@@ -13,10 +13,6 @@ namespace UnityEngine
         internal bool _keepOnLoad;
         internal bool _prefabRoot;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -71,8 +67,6 @@ namespace UnityEngine
 
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
-
         public void SetActive(bool value)
         {
             if (_activeSelf == value)
@@ -81,11 +75,6 @@ namespace UnityEngine
             }
             _activeSelf = value;
             World.RefreshHierarchy(this);
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
         }
 
         public T AddComponent<T>() where T : Component
@@ -220,22 +209,12 @@ namespace UnityEngine
 
         public void SendMessage(string methodName)
         {
-            World.SendMessage(this, methodName, false, null, SendMessageOptions.RequireReceiver);
+            World.SendMessage(this, methodName, false, null);
         }
 
         public void SendMessage(string methodName, object value)
         {
-            World.SendMessage(this, methodName, true, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            World.SendMessage(this, methodName, true, value, options);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            World.SendMessage(this, methodName, false, null, options);
+            World.SendMessage(this, methodName, true, value);
         }
     }
 }

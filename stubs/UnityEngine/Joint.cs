@@ -8,18 +8,13 @@ namespace UnityEngine
         {
             axis = new Vector3(1f, 0f, 0f);
             autoConfigureConnectedAnchor = true;
-            breakForce = float.PositiveInfinity;
-            breakTorque = float.PositiveInfinity;
         }
 
         public Rigidbody connectedBody { get; set; }
-        public Vector3 anchor { get; set; }
         public Vector3 connectedAnchor { get; set; }
         public Vector3 axis { get; set; }
         public bool autoConfigureConnectedAnchor { get; set; }
         public bool enableCollision { get; set; }
-        public float breakForce { get; set; }
-        public float breakTorque { get; set; }
     }
 
     public class HingeJoint : Joint

@@ -6,12 +6,8 @@ namespace UnityEngine
         public Light()
         {
             color = Color.white;
-            intensity = 1f;
-            range = 10f;
         }
 
         public Color color { get; set; }
-        public float intensity { get; set; }
-        public float range { get; set; }
     }
 }

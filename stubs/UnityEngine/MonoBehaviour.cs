@@ -60,29 +60,5 @@ namespace UnityEngine
             coroutine.Resume();
             return coroutine;
         }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.Owner == this)
-            {
-                routine.Stop();
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine coroutine in World.Coroutines.ToArray())
-            {
-                if (coroutine.Owner == this && coroutine.Routine == routine)
-                {
-                    coroutine.Stop();
-                }
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            World.StopCoroutines(this);
-        }
     }
 }

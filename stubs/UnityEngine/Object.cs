@@ -18,11 +18,6 @@ namespace UnityEngine
             set { _name = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return _instanceId;
-        }
-
         public override bool Equals(object other)
         {
             Object o = other as Object;
@@ -81,15 +76,6 @@ namespace UnityEngine
                 return;
             }
             World.ScheduleDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj))
-            {
-                return;
-            }
-            World.DestroyNow(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         private static readonly List<KeyValuePair<Collider, Collider>> Ignored = new List<KeyValuePair<Collider, Collider>>();
 
@@ -55,11 +54,6 @@ namespace UnityEngine
             {
                 Ignored.Add(new KeyValuePair<Collider, Collider>(collider1, collider2));
             }
-        }
-
-        public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
-        {
-            return Ignored.Exists(p => IsPair(p, collider1, collider2));
         }
 
         internal static void ClearIgnoredCollisions()

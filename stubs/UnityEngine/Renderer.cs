@@ -36,15 +36,6 @@ namespace UnityEngine
             set { SetMaterials(value, true); }
         }
 
-        public Bounds bounds
-        {
-            get
-            {
-                Vector3 scale = transform.lossyScale;
-                return new Bounds(transform.position, new Vector3(Math.Abs(scale.x), Math.Abs(scale.y), Math.Abs(scale.z)));
-            }
-        }
-
         private void SetMaterials(Material[] materials, bool instanced)
         {
             _materials = materials == null ? new Material[0] : (Material[])materials.Clone();

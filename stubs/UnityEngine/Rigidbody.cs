@@ -3,8 +3,6 @@ namespace UnityEngine
 {
     public class Rigidbody : Component
     {
-        private bool _sleeping;
-
         public Rigidbody()
         {
             mass = 1f;
@@ -46,7 +44,6 @@ namespace UnityEngine
                 default: scale = 1f; break;
             }
             velocity = velocity + force * scale;
-            _sleeping = false;
         }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
@@ -56,17 +53,6 @@ namespace UnityEngine
 
         public void WakeUp()
         {
-            _sleeping = false;
-        }
-
-        public void Sleep()
-        {
-            _sleeping = true;
-        }
-
-        public bool IsSleeping()
-        {
-            return _sleeping;
         }
     }
 }

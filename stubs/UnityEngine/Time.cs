@@ -16,7 +16,5 @@ namespace UnityEngine
         public static float time { get { return (float)World.GameTime; } }
 
         public static float realtimeSinceStartup { get { return (float)World.RealTime; } }
-
-        public static int frameCount { get { return World.Frame; } }
     }
 }

@@ -99,16 +99,6 @@ namespace UnityEngine
             return new Vector3(a.x * d, a.y * d, a.z * d);
         }
 
-        public static bool operator ==(Vector3 a, Vector3 b)
-        {
-            return SqrMagnitude(a - b) < 9.99999944E-11f;
-        }
-
-        public static bool operator !=(Vector3 a, Vector3 b)
-        {
-            return !(a == b);
-        }
-
         public override bool Equals(object other)
         {
             if (!(other is Vector3))

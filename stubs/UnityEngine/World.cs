@@ -32,7 +32,6 @@ namespace UnityEngine
         internal static bool InEndOfFrame;
         internal static bool QuitRequested;
         internal static string LevelName = "Loader";
-        internal static int LevelIndex;
         private static double s_fixedAccumulator;
 
         static World()
@@ -69,7 +68,6 @@ namespace UnityEngine
             InEndOfFrame = false;
             QuitRequested = false;
             LevelName = "Loader";
-            LevelIndex = 0;
             s_fixedAccumulator = 0;
         }
 
@@ -170,7 +168,7 @@ namespace UnityEngine
             Invoke(target, name, false, null);
         }
 
-        internal static void SendMessage(GameObject go, string name, bool hasArg, object arg, SendMessageOptions options)
+        internal static void SendMessage(GameObject go, string name, bool hasArg, object arg)
         {
             bool received = false;
             if (!go._destroyed && go.activeInHierarchy && !go.IsPrefab)
@@ -184,7 +182,7 @@ namespace UnityEngine
                     }
                 }
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
+            if (!received)
             {
                 Debug.LogError("SendMessage " + name + " has no receiver!");
             }
@@ -742,7 +740,6 @@ namespace UnityEngine
                 s_levelIndices[op.LevelName] = index;
             }
             LevelName = op.LevelName;
-            LevelIndex = index;
             Action<string> builder = Host.SceneBuilder;
             if (builder != null)
             {

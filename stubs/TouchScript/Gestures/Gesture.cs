@@ -9,7 +9,6 @@ namespace TouchScript.Gestures
     {
         private List<ITouch> activeTouches = new List<ITouch>();
         private Vector2 cachedScreenPosition;
-        private Vector2 cachedPreviousScreenPosition;
 
         public IList<ITouch> ActiveTouches
         {
@@ -19,11 +18,6 @@ namespace TouchScript.Gestures
         public virtual Vector2 ScreenPosition
         {
             get { return cachedScreenPosition; }
-        }
-
-        public virtual Vector2 PreviousScreenPosition
-        {
-            get { return cachedPreviousScreenPosition; }
         }
 
         protected bool SetTouches(params Vector2[] positions)
@@ -43,7 +37,6 @@ namespace TouchScript.Gestures
             }
             if (positions.Length > 0)
             {
-                cachedPreviousScreenPosition = cachedScreenPosition;
                 cachedScreenPosition = new Vector2(x / positions.Length, y / positions.Length);
             }
             return true;

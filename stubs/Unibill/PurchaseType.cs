@@ -1,7 +1,0 @@
-// Stand-in for Unibill: PurchaseType.
-public enum PurchaseType
-{
-    Consumable,
-    NonConsumable,
-    Subscription
-}
