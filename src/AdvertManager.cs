@@ -12,6 +12,7 @@ public class AdvertManager
     private static AdvertManager _instance;
 
     private AdColonyHandler _adColony;
+    private Action _onInterstitialDone;
     private Action<bool> _onRewardedAdvertDone;
     #endregion
 
@@ -42,6 +43,7 @@ public class AdvertManager
     }
     #endregion
 
+    #region ADVERT METHODS
     public void Init()
     {
         _adColony.Init();
@@ -51,11 +53,9 @@ public class AdvertManager
 
     public void ShowInterstitial(InterstitialAdvertProvider provider, Action onDone)
     {
-        _adColony.ShowAdvert(delegate(bool adShown)
-        {
-            if (onDone != null)
-                onDone();
-        });
+        _onInterstitialDone = onDone;
+
+        _adColony.ShowAdvert(OnInterstitialDone);
     }
 
     public void ShowSaveMeAd(InterstitialAdvertProvider provider, Action<bool> onDone)
@@ -71,8 +71,18 @@ public class AdvertManager
 
         _adColony.ShowStoreAdvert(OnRewardedAdvertDone);
     }
+    #endregion
 
     #region EVENT HANDLERS
+    private void OnInterstitialDone(bool adShown)
+    {
+        Action onDone = _onInterstitialDone;
+        _onInterstitialDone = null;
+
+        if (onDone != null)
+            onDone();
+    }
+
     private void OnRewardedAdvertDone(bool watchedVideo)
     {
         Action<bool> onDone = _onRewardedAdvertDone;

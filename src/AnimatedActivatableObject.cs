@@ -31,12 +31,6 @@ public class AnimatedActivatableObject : ActivatableObject
 
     protected void OnEnable()
     {
-        if (_animator == null)
-        {
-            Debug.LogError(string.Format("AnimatedActivatableObject: {0} has no Animator!", gameObject.name));
-            return;
-        }
-
         if (IsActivated)
         {
             Activate();

@@ -20,8 +20,6 @@ public class BillingManager
     private const int LARGE_SCARAB_BUNDLE_AMOUNT = 3000;
 
     private static BillingManager _instance;
-
-    private bool _isBillingReady;
     #endregion
 
     #region PROPERTIES
@@ -39,6 +37,7 @@ public class BillingManager
     }
     #endregion
 
+    #region BILLING METHODS
     public void Init()
     {
         Unibiller.onBillingReady += OnBillingReady;
@@ -75,12 +74,6 @@ public class BillingManager
 
     public void BuyItem(PurchasableItems item)
     {
-        if (!_isBillingReady)
-        {
-            Debug.LogError("BillingManager: Billing is not ready!");
-            return;
-        }
-
         Unibiller.initiatePurchase(GetItemId(item));
     }
 
@@ -107,13 +100,12 @@ public class BillingManager
             scarabs.UpdateScarabsCount();
         }
     }
+    #endregion
 
     #region EVENT HANDLERS
     private void OnBillingReady(UnibillState state)
     {
-        _isBillingReady = state != UnibillState.CRITICAL_ERROR;
-
-        if (!_isBillingReady)
+        if (state == UnibillState.CRITICAL_ERROR)
             Debug.LogError("BillingManager: Unibill failed to initialise!");
     }
 

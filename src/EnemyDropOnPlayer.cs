@@ -9,9 +9,6 @@ public class EnemyDropOnPlayer : MonoBehaviour
 	// Owners rigidbody
 	private Rigidbody _rigidBody;
 
-	// Has the enemy dropped?
-	private bool _hasDropped;
-
 	/// <summary>
 	/// Gets or sets a value indicating whether the enemy is allowed to drop.
 	/// </summary>
@@ -32,12 +29,11 @@ public class EnemyDropOnPlayer : MonoBehaviour
 
 	protected void OnTriggerEnter (Collider collider)
 	{
-		if (!enabled || !AllowDrop || _hasDropped) {
+		if (!enabled || !AllowDrop) {
 			return;
 		}
 
 		if (collider.gameObject.layer == LayerMask.NameToLayer("Player")) {
-			_hasDropped = true;
 			_rigidBody.isKinematic = false;
 			_rigidBody.WakeUp();
 		}

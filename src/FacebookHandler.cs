@@ -23,8 +23,7 @@ public class FacebookHandler
             linkDescription: linkDescription ?? string.Empty,
             callback: result =>
             {
-                Dictionary<string, object> response;
-                if (!IsCompleted(result, out response))
+                if (GetResponse(result) == null)
                     return;
 
                 Debug.Log("Facebook feed posted: " + result.Text);
@@ -41,8 +40,8 @@ public class FacebookHandler
             title: APP_REQUEST_TITLE,
             callback: result =>
             {
-                Dictionary<string, object> response;
-                if (!IsCompleted(result, out response))
+                Dictionary<string, object> response = GetResponse(result);
+                if (response == null)
                     return;
 
                 var friends = response.ContainsKey("to") ? response["to"] as List<object> : null;
@@ -55,24 +54,22 @@ public class FacebookHandler
             });
     }
 
-    private bool IsCompleted(FBResult result, out Dictionary<string, object> response)
+    private Dictionary<string, object> GetResponse(FBResult result)
     {
-        response = null;
-
         if (!String.IsNullOrEmpty(result.Error))
         {
             Debug.LogError("Facebook request failed: " + result.Error);
-            return false;
+            return null;
         }
 
-        response = Json.Deserialize(result.Text) as Dictionary<string, object>;
+        var response = Json.Deserialize(result.Text) as Dictionary<string, object>;
         if (response == null || response.ContainsKey("cancelled"))
         {
             Debug.Log("Facebook request cancelled.");
-            return false;
+            return null;
         }
 
-        return true;
+        return response;
     }
     #endregion
 }

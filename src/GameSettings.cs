@@ -95,9 +95,6 @@ public class GameSettings
         if (typeof(T) == typeof(DateTime))
             return (T)(object)DateTime.FromBinary(long.Parse(text, CultureInfo.InvariantCulture));
 
-        if (typeof(T).IsEnum)
-            return (T)Enum.Parse(typeof(T), text);
-
         return (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
     }
     #endregion

@@ -10,7 +10,6 @@ public class GlowingEffect : MonoBehaviour
     private Material _material;
     private Color _originalColor;
     private float _time;
-    private bool _initialized = false;
 
     public void Initialize()
     {
@@ -23,12 +22,11 @@ public class GlowingEffect : MonoBehaviour
         _material = renderer.material;
         _originalColor = _material.color;
         _time = 0.0f;
-        _initialized = true;
     }
 
     protected void Update()
     {
-        if (!_initialized)
+        if (_material == null)
         {
             return;
         }
@@ -41,7 +39,7 @@ public class GlowingEffect : MonoBehaviour
 
     protected void OnDisable()
     {
-        if (!_initialized)
+        if (_material == null)
         {
             return;
         }

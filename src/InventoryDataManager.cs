@@ -62,7 +62,6 @@ public class InventoryDataManager
     private LocalDataHandler _localHandler;
 
     // VARIABLES
-    private List<InventoryItemData> _cloudData;
     private List<InventoryItemData> _localData;
     #endregion
 
@@ -72,7 +71,6 @@ public class InventoryDataManager
         _googleHandler = new GoogleGameServicesDataHandler(GoogleGameServicesDataHandler.Slots.Inventory);
         _localHandler = new LocalDataHandler(INVENTORY_FILE_NAME);
 
-        _cloudData = new List<InventoryItemData>();
         _localData = new List<InventoryItemData>();
     }
     #endregion
@@ -111,11 +109,7 @@ public class InventoryDataManager
 
     private void SaveToCloud()
     {
-        _cloudData = new List<InventoryItemData>();
-        foreach (var itemData in _localData)
-            _cloudData.Add(new InventoryItemData(itemData.Item, itemData.Amount));
-
-        _googleHandler.SaveSlot(JsonWriter.Serialize(_cloudData.ToArray()));
+        _googleHandler.SaveSlot(JsonWriter.Serialize(_localData.ToArray()));
     }
     #endregion
 
@@ -134,27 +128,20 @@ public class InventoryDataManager
     #endregion
 
     #region DATA METHODS
-    private void ReconcileData()
+    private void ReconcileData(InventoryItemData[] cloudData)
     {
-        foreach (var itemData in _localData)
+        foreach (var cloudItem in cloudData)
         {
-            InventoryItemData localItem = itemData;
-            InventoryItemData cloudItem = _cloudData.Find(i => i.Item == localItem.Item);
+            InventoryItemData localItem = GetItem(cloudItem.Item);
 
-            if (cloudItem == null)
-                _cloudData.Add(new InventoryItemData(localItem.Item, localItem.Amount));
-            else if (localItem.Amount > cloudItem.Amount)
-                cloudItem.Amount = localItem.Amount;
-            else
-                localItem.Amount = cloudItem.Amount;
-        }
-
-        foreach (var itemData in _cloudData)
-        {
-            if (GetItem(itemData.Item) == null)
+            if (localItem == null)
             {
-                Debug.Log("Adding Item from cloud: " + itemData.Item.ToString());
-                _localData.Add(new InventoryItemData(itemData.Item, itemData.Amount));
+                Debug.Log("Adding Item from cloud: " + cloudItem.Item.ToString());
+                _localData.Add(cloudItem);
+            }
+            else if (cloudItem.Amount > localItem.Amount)
+            {
+                localItem.Amount = cloudItem.Amount;
             }
         }
     }
@@ -199,12 +186,9 @@ public class InventoryDataManager
     private void OnInitLoadSuccess(string jsonData)
     {
         var jsonReader = new JsonReader(jsonData);
-        var loadedCloudData = jsonReader.Deserialize<InventoryItemData[]>();
 
-        _cloudData = loadedCloudData == null ? new List<InventoryItemData>() : new List<InventoryItemData>(loadedCloudData);
-
-        // Reconcile _localData and _cloudData
-        ReconcileData();
+        // Reconcile _localData and the Cloud data
+        ReconcileData(jsonReader.Deserialize<InventoryItemData[]>());
 
         // Save merged data to Local and Cloud
         SaveToLocal();

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A point of a level the camera shows while the game is paused. The LevelMarkerManager marks the last one of its list.
+/// A point of a level the camera shows while the game is paused.
 /// </summary>
 public class LevelMarker : MonoBehaviour
 {

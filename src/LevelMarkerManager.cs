@@ -46,7 +46,6 @@ public class LevelMarkerManager : MonoBehaviour
 			return;
 		}
 
-		_currentIndex = 0;
 		_levelMarkers[_levelMarkers.Count - 1].IsLast = true;
 	}
 }

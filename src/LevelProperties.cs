@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds a level's targets, lives and revive cost, and counts the scarabs collected and the game time played until the level is completed.
+/// Holds a level's targets and counts its scarabs, time and points.
 /// </summary>
 public class LevelProperties : MonoBehaviour
 {

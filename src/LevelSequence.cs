@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using System.Text;
+using System.Text.RegularExpressions;
 
 /// <summary>
 /// Keeps track of the level being played and loads level scenes and the main menu behind the loading screen.
@@ -57,17 +57,12 @@ public class LevelSequence
 
 		public string FriendlyWorldName()
 		{
-			return SplitWords(World.ToString());
+			return Regex.Replace(World.ToString(), "\\B([A-Z])", " $1");
 		}
 
 		public string FriendlyLevelName()
 		{
-			if (Level >= Levels.LevelOne && Level <= Levels.LevelFifteen)
-			{
-				return string.Format("Level {0}", (int)Level);
-			}
-
-			return SplitWords(Level.ToString());
+			return string.Format("Level {0}", (int)Level);
 		}
 
 		/// <summary>
@@ -76,23 +71,6 @@ public class LevelSequence
 		public override string ToString()
 		{
 			return string.Format("{0}_{1}", World, Level);
-		}
-
-		private static string SplitWords(string name)
-		{
-			StringBuilder words = new StringBuilder();
-
-			foreach (char letter in name)
-			{
-				if (char.IsUpper(letter) && words.Length > 0)
-				{
-					words.Append(' ');
-				}
-
-				words.Append(letter);
-			}
-
-			return words.ToString();
 		}
 	}
 
@@ -125,7 +103,12 @@ public class LevelSequence
 	{
 		get
 		{
-			return GetNextLevel(CurrentLevel);
+			if (CurrentLevel.Level >= Levels.LevelFifteen)
+			{
+				return new WorldLevel(CurrentLevel.World, Levels.HubWorld);
+			}
+
+			return new WorldLevel(CurrentLevel.World, CurrentLevel.Level + 1);
 		}
 	}
 
@@ -148,21 +131,18 @@ public class LevelSequence
 
 	public void LoadLevel(WorldLevel level)
 	{
-		CurrentLevel = new WorldLevel(level.World, level.Level);
-		LoadingSceneDone = false;
-
-		GameManager.Instance.UIContoller.ShowLoadingScreen(this);
-		GameManager.Instance.CoroutineProvider(LoadSceneCoroutine(CurrentLevel.ToString()));
+		CurrentLevel = level;
+		LoadScene(level.ToString(), true);
 	}
 
 	public void ReloadLevel()
 	{
-		LoadScene(CurrentLevel.ToString());
+		LoadScene(CurrentLevel.ToString(), false);
 	}
 
 	public void LoadMainMenu()
 	{
-		LoadScene(MAIN_MENU_SCENE);
+		LoadScene(MAIN_MENU_SCENE, false);
 	}
 
 	public void ShowLoadedScene()
@@ -170,21 +150,11 @@ public class LevelSequence
 		_loadScene.allowSceneActivation = true;
 	}
 
-	private WorldLevel GetNextLevel(WorldLevel level)
-	{
-		if (level.Level >= Levels.LevelFifteen)
-		{
-			return new WorldLevel(level.World, Levels.HubWorld);
-		}
-
-		return new WorldLevel(level.World, level.Level + 1);
-	}
-
-	private void LoadScene(string sceneName)
+	private void LoadScene(string sceneName, bool allowAdverts)
 	{
 		LoadingSceneDone = false;
 
-		GameManager.Instance.UIContoller.ShowLoadingScreen(false, false, this);
+		GameManager.Instance.UIContoller.ShowLoadingScreen(allowAdverts, allowAdverts, this);
 		GameManager.Instance.CoroutineProvider(LoadSceneCoroutine(sceneName));
 	}
 

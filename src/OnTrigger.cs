@@ -8,30 +8,12 @@ using UnityEngine;
 public class OnTrigger : MonoBehaviour
 {
     public Action<Collider> OnEnter = null;
-    public Action<Collider> OnStay = null;
-    public Action<Collider> OnExit = null;
 
     protected void OnTriggerEnter(Collider other)
     {
         if (OnEnter != null)
         {
             OnEnter(other);
-        }
-    }
-
-    protected void OnTriggerStay(Collider other)
-    {
-        if (OnStay != null)
-        {
-            OnStay(other);
-        }
-    }
-
-    protected void OnTriggerExit(Collider other)
-    {
-        if (OnExit != null)
-        {
-            OnExit(other);
         }
     }
 }

@@ -2,8 +2,6 @@ using System;
 
 using Parse;
 
-using UnityEngine;
-
 public class ParseSignIn
 {
     [ParseClassName("_User")]
@@ -58,17 +56,6 @@ public class ParseSignIn
 
         user.SignUpAsync().ContinueWith(signUp =>
         {
-            if (signUp.IsFaulted && signUp.Exception.InnerException is ParseException)
-            {
-                var error = (ParseException)signUp.Exception.InnerException;
-                if (error.Code == ParseException.ErrorCode.UsernameTaken || error.Code == ParseException.ErrorCode.EmailTaken)
-                {
-                    if (onFailed != null)
-                        onFailed(ParseHelpers.ParseError.UserAlreadyExists, error.Message);
-                    return;
-                }
-            }
-
             if (ParseHelpers.CheckUserCancelledOrFaultedProcess(signUp, onFailed))
                 return;
 
@@ -81,15 +68,6 @@ public class ParseSignIn
     {
         ParseUser.LogInAsync(username, password).ContinueWith(logIn =>
         {
-            if (logIn.IsFaulted && logIn.Exception.InnerException is ParseException)
-            {
-                if (onFailed != null)
-                    onFailed(ParseHelpers.ParseError.UserInvalidCredentials, logIn.Exception.InnerException.Message);
-                else
-                    Debug.LogError(String.Format("Parse sign in failed: {0}", logIn.Exception.InnerException.Message));
-                return;
-            }
-
             if (ParseHelpers.CheckUserCancelledOrFaultedProcess(logIn, onFailed))
                 return;
 

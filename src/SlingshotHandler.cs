@@ -12,19 +12,14 @@ public class SlingshotHandler : MonoBehaviour
 
     private Vector3 _restPosition;
     private Vector3 _touchStartPosition;
-    private bool _allowSlingshot = true;
 
     public bool IsSlinging { get; private set; }
 
-    public bool AllowSlingshot
-    {
-        get { return _allowSlingshot; }
-        set { _allowSlingshot = value; }
-    }
+    public bool AllowSlingshot { get; set; }
 
     public void StartSlingShot(Vector2 screenPosition, BandageManager bandageManager)
     {
-        if (!_allowSlingshot || IsSlinging)
+        if (!AllowSlingshot || IsSlinging)
         {
             return;
         }
@@ -66,6 +61,7 @@ public class SlingshotHandler : MonoBehaviour
 
     protected void Awake()
     {
+        AllowSlingshot = true;
         _rigidBody = rigidbody;
         _panGesture = GetComponent<PanGesture>();
     }

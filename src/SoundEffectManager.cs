@@ -55,12 +55,4 @@ public class SoundEffectManager : MonoBehaviour
             AudioSource.volume = _volume * _sceneAudioManager.SoundEffectsVolume;
         }
     }
-
-    protected void Awake()
-    {
-        if (GetComponent<AudioSource>() == null)
-        {
-            Debug.LogError(string.Format("SoundEffectManager: {0} has no AudioSource!", gameObject.name));
-        }
-    }
 }
