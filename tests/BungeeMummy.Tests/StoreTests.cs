@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using TouchScript.Gestures;
 using UnityEngine;
 using Xunit;
 using Items = InventoryDataManager.Items;
@@ -299,6 +300,96 @@ public class StoreTests : GameTest
         Assert.Empty(Host.ScriptExceptions);
     }
 
+    [Fact]
+    public void BandagePowerupsLengthenAndStrengthenTheNextShotWhichStunsTheEnemyItHitsEachUsingOne()
+    {
+        BootGame();
+        Inventory.SetItemGained(Items.DoubleLengthBandage, 1);
+        Inventory.SetItemGained(Items.StrongBandage, 1);
+        Inventory.SetItemGained(Items.StunBandage, 2);
+        BandageManager bandages = BandagePlayer();
+        PowerupBarUI bar = PowerupBar();
+        PowerupsHandler handler = bar.GetComponent<PowerupsHandler>();
+        handler._doubleLengthEffectPrefab = Effect("DoubleLengthEffect");
+        handler._strongBandageMaterial = new Material(Shader.Find("Diffuse"));
+        handler._strongBandageEffect = Effect("StrongEffect");
+        handler._strongBandageHitSfx = ClickSound(Host.NewPrefab("StrongHit")).gameObject;
+        handler._stunBandageModelPrefab = Host.NewPrefab("StunModel").AddComponent<SphereCollider>().gameObject;
+        handler._stunBandageMistEffectPrefab = Effect("Mist");
+        handler._tornBandageModelEffectPrefab = Effect("TornBandage");
+        GameObject enemy = NewObject("Mummy", false, typeof(BoxCollider), typeof(Rigidbody), typeof(EnemyHitPoints));
+        enemy.layer = LayerMask.NameToLayer("Enemies");
+        enemy.transform.position = new Vector3(3f, 4f, 0f);
+        enemy.rigidbody.isKinematic = true;
+        MeshRenderer body = Add<MeshRenderer>(enemy, "Body");
+        GameObject dropZone = Child(enemy, "DropZone", typeof(SphereCollider), typeof(EnemyDropOnPlayer));
+        enemy.SetActive(true);
+
+        bar.DoubleLengthBandage();
+        bar.StrongBandage();
+        bar.StunBandage();
+        Assert.Equal(0, Inventory.GetItemAmount(Items.DoubleLengthBandage));
+        Assert.Equal(0, Inventory.GetItemAmount(Items.StrongBandage));
+        Assert.Equal(1, Inventory.GetItemAmount(Items.StunBandage));
+
+        bandages.ShootNewBandage(Camera.main.WorldToScreenPoint(enemy.transform.position));
+        Bandage bandage = Object.FindObjectOfType<Bandage>();
+        Host.Step();
+        Assert.Equal(10f, GetField<float>(bandage, "_maxDistance"));
+        Assert.Equal(bandage.EndPoint.position, Clone("DoubleLengthEffect").transform.position);
+        Assert.Same(handler._strongBandageMaterial, bandage.GetComponent<LineRenderer>().material);
+
+        bandage.EndPoint.gameObject.SendMessage("OnCollisionEnter", new Collision(enemy.collider));
+        Assert.Equal(1, enemy.GetComponent<EnemyHitPoints>().CurrentHitPoints);
+        Assert.Equal(enemy.transform.position, Clone("StrongHit").transform.position);
+        Assert.True(Clone("StrongHit").GetComponent<AudioSource>().isPlaying);
+        Assert.False(body.enabled);
+        Assert.False(enemy.collider.enabled);
+        Assert.Equal(enemy.transform.position, Clone("StunModel").transform.position);
+        dropZone.SendMessage("OnTriggerEnter", bandages.collider);
+        Assert.True(enemy.rigidbody.isKinematic);
+
+        Host.Step(260);
+        Assert.True(body.enabled);
+        Assert.True(enemy.collider.enabled);
+        Assert.Null(Clone("StunModel"));
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    [Fact]
+    public void FloatingBalloonPullsThePlayerUpUntilTappedThenPopsAndUsesOne()
+    {
+        BootGame();
+        Inventory.SetItemGained(Items.FloatingBalloon, 1);
+        GameObject player = BandagePlayer().gameObject;
+        PowerupBarUI bar = PowerupBar();
+        GameObject prefab = Host.NewPrefab("Balloon");
+        ClickSound(Child(prefab, "PopEffect", typeof(ParticleSystem)));
+        prefab.AddComponent<Rigidbody>();
+        prefab.AddComponent<SpringJoint>();
+        prefab.AddComponent<LineRenderer>();
+        prefab.AddComponent<MeshRenderer>();
+        prefab.AddComponent<TapGesture>();
+        prefab.AddComponent<PlayerHitPoints>();
+        bar.GetComponent<PowerupsHandler>()._floatingBandagePrefab = prefab;
+
+        bar.FloatingBandage();
+        Host.Step(10);
+
+        GameObject balloon = Clone("Balloon");
+        Assert.Equal(0, Inventory.GetItemAmount(Items.FloatingBalloon));
+        Assert.Same(player.rigidbody, balloon.GetComponent<SpringJoint>().connectedBody);
+        Assert.True(balloon.rigidbody.velocity.y > 3.9f);
+        balloon.GetComponent<TapGesture>().RaiseTapped(new Vector2(0f, 0f));
+        Host.Step();
+
+        Assert.False(balloon.GetComponent<MeshRenderer>().enabled);
+        Assert.True(balloon.FindChild("PopEffect").particleSystem.isPlaying);
+        Assert.True(player.GetComponent<FloatingBandagePowerup>() == null);
+        Assert.True(Host.RunUntil(() => balloon == null, 300));
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
     private static State AchievementState(Achievement achievement)
     {
         return DataManager.Instance.Achievements.AchievementsDataList.Find(data => data.Achievement == achievement).State;
@@ -364,6 +455,37 @@ public class StoreTests : GameTest
         ui._powerupSound = ClickSound(Child(bar, "PowerupSound"));
         bar.SetActive(true);
         return ui;
+    }
+
+    private static BandageManager BandagePlayer()
+    {
+        new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
+        Camera.main.transform.position = new Vector3(0f, 0f, -10f);
+        GameObject player = Phero("Player");
+        player.layer = LayerMask.NameToLayer("Player");
+        player.transform.position = new Vector3(1f, -2f, 0f);
+        player.AddComponent<SphereCollider>();
+        Child(player, "BandagePoint");
+        GameObject bandage = BandagePrefab();
+        GameObject end = bandage.FindChild("EndPoint");
+        end.layer = LayerMask.NameToLayer("Bandages");
+        end.GetComponent<BandageEndPoint>()._sticksTo = 1 << LayerMask.NameToLayer("Poles");
+        end.GetComponent<HitObject>()._disableRenderers = new List<Renderer>();
+        end.GetComponent<HitObject>()._stopEffects = new List<ParticleSystem>();
+        BandageManager bandages = player.AddComponent<BandageManager>();
+        bandages._bandagePrefab = bandage;
+        return bandages;
+    }
+
+    private static GameObject Effect(string name)
+    {
+        return Host.NewPrefab(name).AddComponent<ParticleSystem>().gameObject;
+    }
+
+    private static GameObject Clone(string prefab)
+    {
+        Transform clone = new List<Transform>(Object.FindObjectsOfType<Transform>()).Find(found => found.name == prefab + "(Clone)");
+        return clone == null ? null : clone.gameObject;
     }
 
     private static SkinsHandler LevelManager()
