@@ -503,7 +503,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (!engineType && (field.IsInitOnly || (!field.IsPublic && !HasSerializeField(field))))
+                if (!engineType && (field.IsInitOnly || !field.IsPublic))
                 {
                     continue;
                 }
@@ -513,18 +513,6 @@ namespace UnityEngine
                     field.SetValue(target, copy);
                 }
             }
-        }
-
-        private static bool HasSerializeField(FieldInfo field)
-        {
-            foreach (object attribute in field.GetCustomAttributes(true))
-            {
-                if (attribute.GetType().Name == "SerializeField")
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         private static bool TryCopyValue(object value, Dictionary<Object, Object> map, bool shareUnknown, int depth, out object copy)
