@@ -22,6 +22,7 @@ public class LevelFlowTests : GameTest
     private UISprite _scarabMeter;
     private UILabel _timer;
     private GameObject _endPlatform;
+    private readonly List<GameObject> _scarabs = new List<GameObject>();
 
     public LevelFlowTests()
     {
@@ -164,10 +165,16 @@ public class LevelFlowTests : GameTest
         LevelProperties level = GameManager.Instance.LevelProperties;
 
         Assert.Equal("3:00", _timer.text);
-        for (int i = 0; i < 33; i++)
+        Collider player = GameManager.Instance.Player.collider;
+        _scarabs[0].SendMessage("OnTriggerEnter", new GameObject("Rock", typeof(BoxCollider)).collider);
+        Assert.Equal(0, level.ScarabsCollected);
+        foreach (GameObject scarab in _scarabs)
         {
-            level.AddScarab();
+            scarab.SendMessage("OnTriggerEnter", player);
         }
+        _scarabs[0].SendMessage("OnTriggerEnter", player);
+        Assert.Equal(33, level.ScarabsCollected);
+        Assert.False(_scarabs[0].activeSelf);
         Assert.Equal("33", _scarabMeter.GetComponentInChildren<UILabel>().text);
         Assert.Equal("Frame06", _scarabMeter.spriteName);
         Assert.True(Host.RunUntil(() => _timer.text == "2:58", 200));
@@ -322,6 +329,11 @@ public class LevelFlowTests : GameTest
         _endPlatform.AddComponent<SoundEffectManager>();
         _endPlatform.AddComponent<EndPlatform>()._isActivated = true;
         _endPlatform.SetActive(true);
+
+        for (int i = 0; i < 33; i++)
+        {
+            _scarabs.Add(new GameObject("Scarab", typeof(SphereCollider), typeof(Scarab)));
+        }
 
         _scarabMeter = SteppedSprite("ScarabMeter");
         Add<UILabel>(_scarabMeter.gameObject, "Count");

@@ -251,9 +251,11 @@ public class UiMiscTests : GameTest
         lives.SetActive(true);
         Assert.Equal("3", livesLabel.text);
 
+        Collider player = Body("Player", "Player").collider;
+        player.tag = "Player";
         for (int i = 0; i < 5; i++)
         {
-            level.AddScarab();
+            new GameObject("Scarab", typeof(SphereCollider), typeof(Scarab)).SendMessage("OnTriggerEnter", player);
         }
         level.LivesRemaining = 2;
         lives.GetComponent<UILivesController>().UpdateCount();
@@ -268,7 +270,7 @@ public class UiMiscTests : GameTest
     public void WatchingARewardedAdvertPutsItsScarabsInTheInventory()
     {
         BootGame();
-        int before = DataManager.Instance.Inventory.GetItemAmount(Scarab);
+        int before = DataManager.Instance.Inventory.GetItemAmount(InventoryDataManager.Items.Scarab);
         GameObject button = NewObject("WatchAdvert", false, typeof(ShowAdvert));
         button.GetComponent<ShowAdvert>().AndroidZoneId = "vz-earn";
         button.SetActive(true);
@@ -277,10 +279,10 @@ public class UiMiscTests : GameTest
 
         button.SendMessage("OnClick");
 
-        Assert.Equal(before + 25, DataManager.Instance.Inventory.GetItemAmount(Scarab));
+        Assert.Equal(before + 25, DataManager.Instance.Inventory.GetItemAmount(InventoryDataManager.Items.Scarab));
         Assert.False(AdColony.IsVideoAvailable("vz-earn"));
         InventoryDataManager.InventoryItemData[] saved = new LocalDataHandler("INVENTORYDATA.settings").LoadFile<InventoryDataManager.InventoryItemData[]>();
-        Assert.Equal(before + 25, saved.Single(item => item.Item == Scarab).Amount);
+        Assert.Equal(before + 25, saved.Single(item => item.Item == InventoryDataManager.Items.Scarab).Amount);
     }
 
     [Fact]
