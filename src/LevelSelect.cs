@@ -249,7 +249,7 @@ public class LevelSelect : MonoBehaviour
   {
      if(ErrorCheck()) return;
 	  
-        _unlockCost = ((int)_level) * ((int)_world) * 10;
+        _unlockCost = (((int)_world - 1) * 15 + (int)_level) * 10;
 		
         if (_selectedLevel.World == LevelSequence.Worlds.Temple && _selectedLevel.Level == LevelSequence.Levels.LevelOne)
         {

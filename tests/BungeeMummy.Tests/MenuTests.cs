@@ -234,6 +234,24 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void ALevelOutsideTheTempleShowsAndAsksForThePriceItTakes()
+    {
+        BootToMainMenu();
+        DataManager.Instance.Worlds.UnlockWorldLevel(new LevelSequence.WorldLevel(Worlds.RockyCaves, Levels.LevelOne));
+        DataManager.Instance.Inventory.SetItemGained(InventoryDataManager.Items.Scarab, 200);
+        LevelSelect rockyTwo = NewLevelButton(Levels.LevelTwo);
+        rockyTwo._world = Worlds.RockyCaves;
+        _menu.ShowWorldMap();
+        _worlds[Worlds.Temple].gameObject.SendMessage("OnClick");
+        Assert.Equal("170", rockyTwo._scarab.GetComponentInChildren<UILabel>().text);
+
+        rockyTwo.gameObject.SendMessage("OnClick");
+        Assert.Equal(new[] { "Do you want to unlock Level 2 for 170 scarabs?" }, OpenDialogs());
+        PressOk();
+        Assert.Equal(30, DataManager.Instance.Inventory.GetItemAmount(InventoryDataManager.Items.Scarab));
+    }
+
+    [Fact]
     public void LevelButtonsShowStarsAsPyramidsAndOnlyTheNextLockedLevelItsPrice()
     {
         BootToMainMenu();
