@@ -174,6 +174,11 @@ public class LeaderboardDataManager
 
     private void LoadFromCloud(int score, int skipValue, Action onSuccess, Action onFailed)
     {
+        if (skipValue == 0)
+        {
+            ResetList(_leaderboardPlayerRank);
+            _skipValue = 0;
+        }
         _score = score;
         DivisionLimits limits = GetDivisionLimits(GetDivision(score));
         _onLoadScoresSuccess = onSuccess;
@@ -268,7 +273,7 @@ public class LeaderboardDataManager
 
     private void ResetList(List<Leaderboard> list)
     {
-        list = new List<Leaderboard>();
+        list.Clear();
     }
 
     public void GetCurrentPlayerDivisionList(int highscore, Action onSuccess, Action onFailed)

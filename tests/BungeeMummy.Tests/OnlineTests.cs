@@ -268,11 +268,28 @@ public class OnlineTests : GameTest
         Assert.Equal(2, loaded);
         Assert.DoesNotContain(leaderboard.LeaderboardPlayerList, row => row.Username == "bastet");
 
+        LeaderboardDataManager.Leaderboard playerRow = new ParseQuery<LeaderboardDataManager.Leaderboard>().WhereEqualTo("Username", PLAYER_ID).FirstAsync().Result;
+        playerRow.Score = 8500;
+        playerRow.SaveAsync().Wait();
         SetField(leaderboard, "_timeFromLastDownloadPlayerDivision", DateTime.Now.AddMinutes(-5.1));
         Host.Run(load);
         Assert.Equal(3, loaded);
-        Assert.Contains(leaderboard.LeaderboardPlayerList, row => row.Username == "bastet");
-        Assert.Equal(3, leaderboard.PlayerRank);
+        Assert.Equal(new[] { "anubis 9000", PLAYER_ID + " 8500", "bastet 8000" }, leaderboard.LeaderboardPlayerList.Select(row => row.Username + " " + row.Score));
+        Assert.Equal(2, leaderboard.PlayerRank);
+    }
+
+    [Fact]
+    public void PlayerMissingFromTheDivisionIsRankedInTheResetCheckList()
+    {
+        BootGame();
+        SignInToGoogle();
+        AddScore("anubis", 9000);
+        AddScore("bastet", 200);
+        AddScore(PLAYER_ID, 100);
+
+        Host.Run(() => Data.Leaderboard.GetCurrentPlayerDivisionList(7000, null, null));
+        Assert.Equal(new[] { "bastet", PLAYER_ID }, Data.Leaderboard.LeaderboardPlayerList.Select(row => row.Username));
+        Assert.Equal(2, Data.Leaderboard.PlayerRank);
     }
 
     [Fact]
