@@ -8,6 +8,7 @@ public class NinjaSkin : SkinBase
 	public GameObject _ninjaSwordsStorePrefab;
 	public GameObject _strongBandageEffect;
 	public Material _strongBandageMaterial;
+	public GameObject _strongBandageHitSfx;
 
 	private Transform _ninjaSwordInstance;
 
@@ -72,6 +73,7 @@ public class NinjaSkin : SkinBase
 		StrongBandagePowerup strongBandagePowerup = GameManager.Instance.Player.AddComponent<StrongBandagePowerup>();
 		strongBandagePowerup._strongBandageMaterial = _strongBandageMaterial;
 		strongBandagePowerup._strongBandageEffectPrefab = _strongBandageEffect;
+		strongBandagePowerup._bandageHitSfx = _strongBandageHitSfx;
 		strongBandagePowerup._makeInfinite = true;
 		strongBandagePowerup.StartPowerup();
 	}

@@ -140,6 +140,37 @@ public class StoreTests : GameTest
     }
 
     [Fact]
+    public void NinjaSkinStrongBandageHitsAnEnemyWithItsSound()
+    {
+        DataManager.Instance.GameSettings.Set("SelectedSkin", (int)Skins.NinjaSkin);
+        SkinsHandler skins = LevelManager();
+        BandageManager bandages = BandagePlayer();
+        Child(bandages.gameObject, "Back").tag = "ItemEquipmentLocationBack";
+        Madu("Madu");
+        NinjaSkin ninja = SkinPrefab<NinjaSkin>("NinjaSkin");
+        ninja._ninjaSwordsPrefab = Host.NewPrefab("NinjaSwords");
+        ninja._strongBandageMaterial = new Material(Shader.Find("Diffuse"));
+        ninja._strongBandageEffect = Effect("StrongEffect");
+        ninja._strongBandageHitSfx = ClickSound(Host.NewPrefab("StrongHit")).gameObject;
+        skins._ninjaSkinPrefab = ninja.gameObject;
+        GameObject enemy = NewObject("Mummy", false, typeof(BoxCollider), typeof(Rigidbody), typeof(EnemyHitPoints));
+        enemy.layer = LayerMask.NameToLayer("Enemies");
+        enemy.transform.position = new Vector3(3f, 4f, 0f);
+        enemy.SetActive(true);
+        Host.Step();
+
+        bandages.ShootNewBandage(Camera.main.WorldToScreenPoint(enemy.transform.position));
+        Bandage bandage = Object.FindObjectOfType<Bandage>();
+        Host.Step();
+        bandage.EndPoint.gameObject.SendMessage("OnCollisionEnter", new Collision(enemy.collider));
+
+        Assert.Equal(Skins.NinjaSkin, skins.CurrentSkin);
+        Assert.Equal(enemy.transform.position, Clone("StrongHit").transform.position);
+        Assert.True(Clone("StrongHit").GetComponent<AudioSource>().isPlaying);
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    [Fact]
     public void StoreSellsAPowerupForScarabsAndSavesTheInventoryOnClose()
     {
         BootGame();
