@@ -90,11 +90,6 @@ public class ActivateByTrigger : MonoBehaviour
             return;
         }
 
-        if (_activatedBy == -1)
-        {
-            _activatableObject.Activate();
-        }
-
         int i = 1 << other.gameObject.layer;
         if ((_activatedBy == -1) || ((i & _activatedBy) != 0))
         {

@@ -235,6 +235,26 @@ public class HazardTests : GameTest
     }
 
     [Fact]
+    public void ZoomZoneTriggeredByEverythingRestoresTheCameraZoomWhenThePlayerLeaves()
+    {
+        BuildLevel();
+        GameObject.FindGameObjectWithTag("LevelAreas").AddComponent<ScaleGesture>();
+        _player.AddComponent<SphereCollider>().isTrigger = true;
+        CameraController camera = Camera.main.gameObject.AddComponent<CameraController>();
+        GameObject zone = NewObject("ZoomZone", false, typeof(BoxCollider), typeof(ActivatableCameraFOV), typeof(ActivateByTrigger));
+        zone.GetComponent<ActivatableObject>()._autoDeactivate = true;
+        zone.SetActive(true);
+
+        zone.SendMessage("OnTriggerEnter", _player.collider);
+        Assert.Equal(120f, camera.ZoomDistance);
+        zone.SendMessage("OnTriggerExit", _player.collider);
+        Assert.True(Host.RunUntil(() => !zone.GetComponent<ActivatableObject>().IsActivated, 5));
+        Assert.Equal(80f, camera.ZoomDistance);
+        Assert.True(camera.IsZoomingEnabled);
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    [Fact]
     public void RelationsFireWhenAllOneOrTheirNumberOfActionsAreOn()
     {
         BuildLevel();
