@@ -22,7 +22,7 @@ namespace UnityEngine
 
         public static string TextField(string text, params GUILayoutOption[] options)
         {
-            return text;
+            return Host.TypedText ?? text;
         }
 
         public static void Label(string text, params GUILayoutOption[] options)

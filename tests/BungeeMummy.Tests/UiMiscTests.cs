@@ -391,7 +391,7 @@ public class UiMiscTests : GameTest
 
         GoogleGameServicesDataHandler slot = new GoogleGameServicesDataHandler(GoogleGameServicesDataHandler.Slots.Inventory);
         slot.SaveSlot("[]");
-        SetField(screen.GetComponent<TestAchievementsManager>(), "_achievementTextBox", "2");
+        Host.TypedText = "2";
         Press(screen, "Delete Data from Slot: (input slot number in Textfield Above)");
         string loaded = "kept";
         slot.LoadSlot(data => loaded = data, error => loaded = null);
