@@ -182,15 +182,20 @@ public class StoreTests : GameTest
         Assert.Equal(tabs._disabledColor, tabs._powerupsTab.defaultColor);
         Assert.Equal("Feather Fall", Label(store, "PowerupTitle"));
         Assert.Equal("You Have:  0", Label(store, "Amount"));
+        UIStorePowerupHandler powerups = store.GetComponentInChildren<UIStorePowerupHandler>();
+        powerups._grid.GetComponent<UICenterOnChild>().CenterOn(powerups._grid.transform.FindChild("Armour"));
+        Host.Step();
+        Assert.Equal("Armour", Label(store, "PowerupTitle"));
 
-        store.GetComponentInChildren<UIStorePowerupHandler>().BuyPowerup();
-        Assert.Equal("Confirm purchase of 100 scarabs.", DialogBody());
+        powerups.BuyPowerup();
+        Assert.Equal("Confirm purchase of 120 scarabs.", DialogBody());
         PressOk();
 
-        Assert.Equal(150, Inventory.GetItemAmount(Items.Scarab));
-        Assert.Equal(3, Inventory.GetItemAmount(Items.FeatherFall));
-        Assert.Equal("You Have:  3", Label(store, "Amount"));
-        Assert.Equal("150", Object.FindObjectOfType<TotalScarabsUI>().GetComponent<UILabel>().text);
+        Assert.Equal(130, Inventory.GetItemAmount(Items.Scarab));
+        Assert.Equal(2, Inventory.GetItemAmount(Items.Armour));
+        Assert.Equal(0, Inventory.GetItemAmount(Items.FeatherFall));
+        Assert.Equal("You Have:  2", Label(store, "Amount"));
+        Assert.Equal("130", Object.FindObjectOfType<TotalScarabsUI>().GetComponent<UILabel>().text);
 
         string file = Path.Combine(DataPath, "INVENTORYDATA.settings");
         File.Delete(file);
@@ -199,7 +204,7 @@ public class StoreTests : GameTest
 
         Assert.True(store == null);
         InventoryDataManager.InventoryItemData[] saved = new LocalDataHandler("INVENTORYDATA.settings").LoadFile<InventoryDataManager.InventoryItemData[]>();
-        Assert.Contains(saved, item => item.Item == Items.FeatherFall && item.Amount == 3);
+        Assert.Contains(saved, item => item.Item == Items.Armour && item.Amount == 2);
         Assert.Empty(Host.ScriptExceptions);
     }
 
@@ -574,17 +579,15 @@ public class StoreTests : GameTest
 
         GameObject powerups = Child(store, "PowerupsPanel");
         GameObject grid = Child(powerups, "Grid");
-        GameObject item = Child(grid, "FeatherFall");
-        Add<UILabel>(item, "PackSize");
-        item.AddComponent<UISprite>();
-        StorePowerupItem powerup = item.AddComponent<StorePowerupItem>();
-        powerup._item = Items.FeatherFall;
-        powerup._title = "Feather Fall";
-        powerup._price = 100;
-        powerup._packSize = 3;
-        powerup._titleLabel = Add<UILabel>(powerups, "PowerupTitle");
-        powerup._descrptionLabel = powerup._priceLabel = Add<UILabel>(powerups, "Price");
-        powerup._currentAmount = Add<UILabel>(powerups, "Amount");
+        UILabel title = Add<UILabel>(powerups, "PowerupTitle");
+        UILabel price = Add<UILabel>(powerups, "Price");
+        UILabel amount = Add<UILabel>(powerups, "Amount");
+        foreach (StorePowerupItem powerup in new[] { StorePowerup(grid, Items.FeatherFall, "Feather Fall", 100, 3), StorePowerup(grid, Items.Armour, "Armour", 120, 2) })
+        {
+            powerup._titleLabel = title;
+            powerup._descrptionLabel = powerup._priceLabel = price;
+            powerup._currentAmount = amount;
+        }
         grid.AddComponent<UICenterOnChild>();
         powerups.AddComponent<UISpriteAnimation>();
         UIStorePowerupHandler powerupHandler = powerups.AddComponent<UIStorePowerupHandler>();
@@ -626,6 +629,19 @@ public class StoreTests : GameTest
         handler._bundlesTab = tabs[2];
         handler._freeTab = tabs[3];
         return store;
+    }
+
+    private static StorePowerupItem StorePowerup(GameObject grid, Items item, string title, int price, int packSize)
+    {
+        GameObject itemObject = Child(grid, item.ToString());
+        Add<UILabel>(itemObject, "PackSize");
+        itemObject.AddComponent<UISprite>();
+        StorePowerupItem powerup = itemObject.AddComponent<StorePowerupItem>();
+        powerup._item = item;
+        powerup._title = title;
+        powerup._price = price;
+        powerup._packSize = packSize;
+        return powerup;
     }
 
     private static GameObject OpenStore()
