@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine (Unity 4.6): the engine's inner loop (objects, messages, frames, destroys, level loads).
+// A level load first sends OnDisable to every behaviour of the old scene, then destroys the old scene's objects.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -386,14 +387,7 @@ namespace UnityEngine
             List<GameObject> objects = new List<GameObject>();
             Subtree(go, objects);
             List<MonoBehaviour> behaviours = Behaviours(objects);
-            foreach (MonoBehaviour behaviour in behaviours)
-            {
-                if (behaviour._onEnabled && !behaviour._destroyed)
-                {
-                    behaviour._onEnabled = false;
-                    Send(behaviour, "OnDisable");
-                }
-            }
+            DisableAll(behaviours);
             foreach (MonoBehaviour behaviour in behaviours)
             {
                 if (behaviour._awoken && !behaviour._destroyed)
@@ -411,6 +405,18 @@ namespace UnityEngine
                 }
                 g._destroyed = true;
                 GameObjects.Remove(g);
+            }
+        }
+
+        private static void DisableAll(List<MonoBehaviour> behaviours)
+        {
+            foreach (MonoBehaviour behaviour in behaviours)
+            {
+                if (behaviour._onEnabled && !behaviour._destroyed)
+                {
+                    behaviour._onEnabled = false;
+                    Send(behaviour, "OnDisable");
+                }
             }
         }
 
@@ -714,9 +720,16 @@ namespace UnityEngine
 
         private static void LoadLevelNow(AsyncOperation op)
         {
-            foreach (GameObject go in GameObjects.ToArray())
+            List<GameObject> roots = GameObjects.FindAll(go => !go._destroyed && go._transform._parent == null && !go._prefabRoot && !go._keepOnLoad);
+            List<GameObject> objects = new List<GameObject>();
+            foreach (GameObject go in roots)
             {
-                if (!go._destroyed && go._transform._parent == null && !go._prefabRoot && !go._keepOnLoad)
+                Subtree(go, objects);
+            }
+            DisableAll(Behaviours(objects));
+            foreach (GameObject go in roots)
+            {
+                if (!go._destroyed)
                 {
                     DestroyGameObject(go);
                 }

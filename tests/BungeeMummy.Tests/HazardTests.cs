@@ -80,8 +80,8 @@ public class HazardTests : GameTest
     [Fact]
     public void DeathBeforeAnyCheckpointRestartsTheLevelAsDoesTheSaveMeDialogWhenNoAdvertPlays()
     {
-        Host.SceneBuilder = level => BuildLevel(0);
-        BuildLevel(0);
+        Host.SceneBuilder = level => BuildLevelWithCamera();
+        BuildLevelWithCamera();
         GameObject player = _player;
         NewHitObject("Spikes", LayerMask.NameToLayer("Traps")).SendMessage("OnCollisionEnter", new Collision(_player.collider));
         Assert.True(Host.RunUntil(() => player == null && Application.loadedLevelName == "Temple_LevelThree", 200));
@@ -237,10 +237,7 @@ public class HazardTests : GameTest
     [Fact]
     public void ZoomZoneTriggeredByEverythingRestoresTheCameraZoomWhenThePlayerLeaves()
     {
-        BuildLevel();
-        GameObject.FindGameObjectWithTag("LevelAreas").AddComponent<ScaleGesture>();
-        _player.AddComponent<SphereCollider>().isTrigger = true;
-        CameraController camera = Camera.main.gameObject.AddComponent<CameraController>();
+        CameraController camera = BuildLevelWithCamera(3);
         GameObject zone = NewObject("ZoomZone", false, typeof(BoxCollider), typeof(ActivatableCameraFOV), typeof(ActivateByTrigger));
         zone.GetComponent<ActivatableObject>()._autoDeactivate = true;
         zone.SetActive(true);
@@ -370,6 +367,14 @@ public class HazardTests : GameTest
         Host.Step(2);
         Assert.True(crate.useGravity);
         Assert.Equal(0f, crate.drag);
+    }
+
+    private CameraController BuildLevelWithCamera(int lives = 0)
+    {
+        BuildLevel(lives);
+        GameObject.FindGameObjectWithTag("LevelAreas").AddComponent<ScaleGesture>();
+        _player.AddComponent<SphereCollider>().isTrigger = true;
+        return Camera.main.gameObject.AddComponent<CameraController>();
     }
 
     private void BuildLevel(int lives = 3, int hitPoints = 1)
