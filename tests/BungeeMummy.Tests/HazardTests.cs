@@ -80,8 +80,8 @@ public class HazardTests : GameTest
     [Fact]
     public void DeathBeforeAnyCheckpointRestartsTheLevelAsDoesTheSaveMeDialogWhenNoAdvertPlays()
     {
-        Host.SceneBuilder = level => BuildLevelWithCamera();
-        BuildLevelWithCamera();
+        Host.SceneBuilder = level => BuildLevelWithCamera(0);
+        BuildLevelWithCamera(0);
         GameObject player = _player;
         NewHitObject("Spikes", LayerMask.NameToLayer("Traps")).SendMessage("OnCollisionEnter", new Collision(_player.collider));
         Assert.True(Host.RunUntil(() => player == null && Application.loadedLevelName == "Temple_LevelThree", 200));
@@ -369,7 +369,7 @@ public class HazardTests : GameTest
         Assert.Equal(0f, crate.drag);
     }
 
-    private CameraController BuildLevelWithCamera(int lives = 0)
+    private CameraController BuildLevelWithCamera(int lives)
     {
         BuildLevel(lives);
         GameObject.FindGameObjectWithTag("LevelAreas").AddComponent<ScaleGesture>();
