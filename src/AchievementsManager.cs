@@ -58,7 +58,6 @@ public class AchievementsManager
 	private const string THE_PERFECT_MINE_3_ID = "YOUR_THE_PERFECT_MINE_3_ACHIEVEMENT_ID";
 	private const string BANDIT_BASH_ID = "YOUR_BANDIT_BASH_ACHIEVEMENT_ID";
 
-	System.Action<Achievement, AchievementState> _onAchievementDone;
 	System.Action _onDone;
 
 	GoogleGameServicesAchievementsHandler _googleHandler;
@@ -379,14 +378,13 @@ public class AchievementsManager
 			return;
 		}
 
-		_onAchievementDone = onDone;
 		if( achievementData.Type == AchievementType.Unlock )
 		{
-			_googleHandler.UnlockAchievement(achievementData.AchievementID, OnAchievementUnlockDone, OnAchievementUnlockDone);
+			_googleHandler.UnlockAchievement(achievementData.AchievementID, id => OnAchievementUnlockDone(id, onDone), null);
 		}
 		else  
 		{
-			_googleHandler.IncrementAchievement(achievementData.AchievementID, numSteps, OnAchievementIncrementDone, OnAchievementIncrementDone);
+			_googleHandler.IncrementAchievement(achievementData.AchievementID, numSteps, id => OnAchievementIncrementDone(id, numSteps, onDone), null);
 		}
 	}
 
@@ -540,13 +538,13 @@ public class AchievementsManager
 		return null;
 	}
 
-	private void OnAchievementUnlockDone(string achievementID)
+	private void OnAchievementUnlockDone(string achievementID, System.Action<Achievement, AchievementState> onDone)
 	{
 		AchievementData achievementData = SearchAchievement(ConvertToAchievement(achievementID));
 		achievementData.State  = AchievementState.Unclaimed;
 
-		if( _onAchievementDone != null)
-			_onAchievementDone(achievementData.Achievement, achievementData.State);
+		if( onDone != null)
+			onDone(achievementData.Achievement, achievementData.State);
 
 		_googleHandler.ReloadAchievements();
 	}
@@ -555,9 +553,10 @@ public class AchievementsManager
 	/// Called when the achievement was incremented
 	/// </summary>
 	/// <param name="achievementID">Achievement ID.</param>
-	private void OnAchievementIncrementDone(string achievementID)
+	private void OnAchievementIncrementDone(string achievementID, int numSteps, System.Action<Achievement, AchievementState> onDone)
 	{
 		AchievementData achievementData = SearchAchievement( ConvertToAchievement(achievementID));
+		achievementData.CompletedSteps = Math.Min(achievementData.CompletedSteps + numSteps, achievementData.NumberOfSteps);
 
 		// check if the achievements was completed (reached its max value);
 		// if it is, the change the state to unclaimed.
@@ -569,8 +568,8 @@ public class AchievementsManager
 
 		Debug.Log("Achievement State: " + achievementData.State);
 
-		if( _onAchievementDone != null)
-			_onAchievementDone(achievementData.Achievement, achievementData.State);
+		if( onDone != null)
+			onDone(achievementData.Achievement, achievementData.State);
 
 		_googleHandler.ReloadAchievements();
 	}

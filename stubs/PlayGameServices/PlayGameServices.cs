@@ -23,6 +23,7 @@ public static class PlayGameServices
 	private static List<GPGAchievementMetadata> _loadedMetadata = new List<GPGAchievementMetadata>();
 	private static string _playerId = DEFAULT_PLAYER_ID;
 	private static bool _signedIn;
+	private static bool _reachable = true;
 
 	public static void authenticate()
 	{
@@ -194,10 +195,17 @@ public static class PlayGameServices
 			GPGManager.OnIncrementAchievementSucceeded(achievementId, newlyUnlocked);
 	}
 
+	public static void SetServerReachable(bool reachable)
+	{
+		lock (_sync)
+			_reachable = reachable;
+	}
+
 	public static void ResetStandIn()
 	{
 		lock (_sync)
 		{
+			_reachable = true;
 			_players.Clear();
 			_playerId = DEFAULT_PLAYER_ID;
 			_signedIn = false;
@@ -237,6 +245,11 @@ public static class PlayGameServices
 		if (!_signedIn)
 		{
 			error = "Not signed in";
+			return null;
+		}
+		if (!_reachable)
+		{
+			error = "Network error: the server cannot be reached";
 			return null;
 		}
 

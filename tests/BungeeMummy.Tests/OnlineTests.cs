@@ -178,6 +178,24 @@ public class OnlineTests : GameTest
     }
 
     [Fact]
+    public void AFailedUnlockOrIncrementChangesNothingAndTheLastStepMakesThePrizeClaimable()
+    {
+        BootGame();
+        SignInToGoogle();
+        List<AchievementsManager.AchievementState> states = new List<AchievementsManager.AchievementState>();
+        Action<Achievement, AchievementsManager.AchievementState> onDone = (achievement, state) => states.Add(state);
+        PlayGameServices.SetServerReachable(false);
+        Data.Achievements.IncrementAchievement(Achievement.Spiked, onDone);
+        Data.Achievements.IncrementAchievement(Achievement.SuitUp1, onDone);
+        Assert.Empty(states);
+        Assert.All(Data.Achievements.AchievementsDataList, data => Assert.Equal(AchievementsManager.AchievementState.Locked, data.State));
+
+        PlayGameServices.SetServerReachable(true);
+        Data.Achievements.IncrementAchievement(Achievement.SuitUp1, onDone);
+        Assert.Equal(new[] { AchievementsManager.AchievementState.Unclaimed }, states);
+    }
+
+    [Fact]
     public void LeaderboardShowsThePlayersDivisionAroundThePlayerAndTheTopPlayers()
     {
         UIController ui = BootWithUI();
