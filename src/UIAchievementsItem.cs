@@ -182,6 +182,9 @@ public class UIAchievementsItem : MonoBehaviour
 
         if(DataManager.Instance.PlayerData.IsAchievementClaimed(_currentAchievement))
         {
+            GameManager.Instance.UIContoller.HideActivityIndicator();
+
+            _isClaiming = false;
             GameManager.Instance.UIContoller.ShowDialog( "Bungee Mummy", "Achievement has been already claimed!", "Ok");
         }
         else

@@ -146,6 +146,7 @@ public class OnlineTests : GameTest
         Host.Run(Item("Spiked").ClaimButton);
         Host.Step(5);
         Assert.NotNull(Dialog("Achievement has been already claimed!"));
+        Assert.True(GetField<Transform>(ui, "_activityIndicatorInstance") == null);
         Host.Run(Item("Whoopsy").ClaimButton);
         Host.Step(5);
         Assert.Equal(5, Amount(Items.Scarab));
