@@ -369,6 +369,7 @@ public class UILeaderboardHandler : MonoBehaviour
 	private void OnTopPlayersLoadFailed()
 	{
 		Debug.Log("Top Player Data loaded failed");
+		_topLeaderboardList = DataManager.Instance.Leaderboard.LeaderboardTopPlayersList;
 		_waitingForTopPlayersData = true;
 		
 		_loader.SetActive(false);

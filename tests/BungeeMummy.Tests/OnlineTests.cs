@@ -247,6 +247,11 @@ public class OnlineTests : GameTest
         Host.Step(10);
         Assert.False(board._retryLoad.activeSelf);
         Assert.Equal(new[] { "anubis", PLAYER_ID }, board._tab1ScrollView.GetComponentsInChildren<UILeaderboardItem>().Select(r => r._nicknameLabel.text));
+
+        ParseClient.SetServerReachable(false);
+        Host.Run(() => board.gameObject.SendMessage("OnTopPlayersConnectionAvailable"));
+        Host.Step(5);
+        Assert.False(board._loader.activeSelf);
         Assert.Empty(Host.ScriptExceptions);
     }
 
