@@ -151,10 +151,12 @@ public class LeaderboardDataManager
         if (IsProcessing)
         {
             Debug.LogError("LeaderboardDataManager is still processing!");
+            _timeFromLastDownloadPlayerDivision = DateTime.MinValue;
             return;
         }
 
         IsProcessing = true;
+        _checkLeaderboardReset = false;
         LoadFromCloud(score, 0, onSuccess, onFailed);
     }
 
@@ -163,6 +165,7 @@ public class LeaderboardDataManager
         if (IsProcessing)
         {
             Debug.LogError("LeaderboardDataManager is still processing!");
+            _timeFromLastDownloadTopPlayers = DateTime.MinValue;
             return;
         }
 
@@ -497,9 +500,10 @@ public class LeaderboardDataManager
             }
             else
             {
+                _timeFromLastDownloadPlayerDivision = DateTime.MinValue;
+                IsProcessing = false;
                 if (_onLoadScoresFailed != null)
                     _onLoadScoresFailed.Invoke();
-                IsProcessing = false;
             }
             
             return;
@@ -530,9 +534,10 @@ public class LeaderboardDataManager
                 else
                 {
                     Debug.Log("Player was not found!");
+                    _timeFromLastDownloadPlayerDivision = DateTime.MinValue;
+                    IsProcessing = false;
                     if (_onLoadScoresFailed != null)
                         _onLoadScoresFailed.Invoke();
-                    IsProcessing = false;
                 }
             }
         }
@@ -547,37 +552,39 @@ public class LeaderboardDataManager
 
             ReconcileData();
             SaveToLocal();
+            IsProcessing = false;
             if (_onLoadScoresSuccess != null)
                 _onLoadScoresSuccess.Invoke();
             Debug.Log("Loading Leaderboard Scores Success");
-            IsProcessing = false;
         }
     }
 
     private void OnLoadScoresFailed(ParseHelpers.ParseError parseError, string message)
     {
+        _timeFromLastDownloadPlayerDivision = DateTime.MinValue;
+        IsProcessing = false;
         if (_onLoadScoresFailed != null)
             _onLoadScoresFailed.Invoke();
         Debug.LogError(string.Format("Loading current player division scores failed, Parse Error: {0}. Message: {1}.", parseError.ToString(), message));
-        IsProcessing = false;
     }
 
     private void OnLoadTopPlayersSuccess(IEnumerable<Leaderboard> leaderboard)
     {
         _leaderboardTopPlayers = new List<Leaderboard>(leaderboard);
 
+        IsProcessing = false;
         if (_onLoadTopPlayersSuccess != null)
             _onLoadTopPlayersSuccess.Invoke();
         Debug.Log("Loading Leaderboard Top Players Success");
-        IsProcessing = false;
     }
 
     private void OnLoadTopPlayersFailed(ParseHelpers.ParseError parseError, string message)
     {
+        _timeFromLastDownloadTopPlayers = DateTime.MinValue;
+        IsProcessing = false;
         if (_onLoadTopPlayersFailed != null)
             _onLoadTopPlayersFailed.Invoke();
         Debug.LogError(string.Format("Top Players scores failed to load, Parse Error: {0}. Message: {1}.", parseError.ToString(), message));
-        IsProcessing = false;
     }
 
     private void OnSaveScoreSuccess()
