@@ -64,7 +64,9 @@ public class TestAchievementsManager : MonoBehaviour
 
 		if(GUILayout.Button ("Delete Data from Slot: (input slot number in Textfield Above)", GUILayout.Height (40)))
 		{
-            PlayGameServices.deleteCloudDataForKey(int.Parse (_achievementTextBox), true);
+            int slot;
+            if (int.TryParse (_achievementTextBox, out slot))
+                PlayGameServices.deleteCloudDataForKey(slot, true);
         }
 		GUILayout.EndArea ();
 	}

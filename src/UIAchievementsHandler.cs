@@ -117,7 +117,7 @@ public class UIAchievementsHandler : MonoBehaviour
                             case 3:
                                 if(existingData.Pyramids >= 3 && existingData.State == AchievementsManager.AchievementState.Unclaimed)
                                 {
-                                    existingData.Pyramids = 2;
+                                    existingData.Pyramids = 3;
                                     existingData.Achievement = achievementData.Achievement;
                                     existingData.State = achievementData.State;
                                 }
