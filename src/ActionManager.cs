@@ -58,7 +58,10 @@ public class ActionManager : MonoBehaviour
 
     protected void OnEnable()
     {
-        GameManager.Instance.GlobalTapGesture.Tapped += OnTap;
+        if (_enableActions)
+        {
+            GameManager.Instance.GlobalTapGesture.Tapped += OnTap;
+        }
         _playerPanGesture.PanStarted += OnPanStarted;
         _playerPanGesture.PanCompleted += OnPanComplete;
 
@@ -66,10 +69,21 @@ public class ActionManager : MonoBehaviour
         GameManager.Instance.GlobalPanGesture.Panned += OnCutMove;
     }
 
+    protected void OnDisable()
+    {
+        GameManager.Instance.GlobalTapGesture.Tapped -= OnTap;
+        _playerPanGesture.PanStarted -= OnPanStarted;
+        _playerPanGesture.PanCompleted -= OnPanComplete;
+
+        GameManager.Instance.GlobalPanGesture.PanStarted -= OnCutStart;
+        GameManager.Instance.GlobalPanGesture.Panned -= OnCutMove;
+    }
+
     protected void FixedUpdate()
     {
         Vector3 newPos = _trans.position;
         newPos.Set(_trans.position.x, _trans.position.y, 0);
+        _trans.position = newPos;
     }
 
     protected void OnTap(object sender, EventArgs e)

@@ -129,6 +129,14 @@ public class SwingTests : GameTest
         Assert.Equal(Bandage.BandageState.Detached, bandage.CurrentBandageState);
         Host.Step(10);
         Assert.True(bandage == null);
+
+        ActionManager actions = _player.GetComponent<ActionManager>();
+        _player.SetActive(false);
+        actions._enableActions = false;
+        _player.SetActive(true);
+        Assert.Null(Tap(1f, 1f));
+        actions.EnableActions(true);
+        Assert.NotNull(Tap(1f, 1f));
         Assert.Empty(Host.ScriptExceptions);
     }
 
