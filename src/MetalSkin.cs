@@ -40,6 +40,8 @@ public class MetalSkin : SkinBase
     {
         if (!skinDisplayOnly)
         {
+            GameManager.Instance.Player.GetComponent<PlayerHitPoints>().OnRespawn -= OnPlayerRespawn;
+
             // if player already had the powerup, remove it
             ArmourPowerup armourPowerup = GameManager.Instance.Player.GetComponent<ArmourPowerup>();
             if (armourPowerup != null)

@@ -131,6 +131,7 @@ public class StoreTests : GameTest
         Host.Step();
 
         Assert.Equal(1, player.GetComponent<PlayerHitPoints>().CurrentHitPoints);
+        Assert.Null(player.GetComponent<PlayerHitPoints>().OnRespawn);
         Assert.True(player.FindChild("ArmourModel(Clone)") == null);
         Assert.True(player.GetComponent<ParticleEffectPlayOnCollide>() == null);
         Assert.Equal(3f, player.rigidbody.drag);
