@@ -7,10 +7,8 @@ public class StunBandagePowerup : PowerupBase
     #region Private Variables
     private Vector3 _stunBandageModelScale = new Vector3(1.5f, 1.5f, 1.5f);
     private BandageManager _bandageManager;
-    private HitObject _hitObject;
+    private List<HitObject> _hitObjects = new List<HitObject>();
     private List<GameObject> _enemies;
-    private GameObject _stunBandageModelInstance;
-    private GameObject _stunBandageMistEffectInstance;
     #endregion
 
     #region Public Variables
@@ -34,7 +32,10 @@ public class StunBandagePowerup : PowerupBase
     protected override void RemovePowerup()
     {
         _bandageManager.OnBandageShot -= OnBandageManagerBandageShot;
-        _hitObject.OnHitEnemy -= OnBandageHitEnemy;
+        foreach (HitObject hitObject in _hitObjects)
+        {
+            hitObject.OnHitEnemy -= OnBandageHitEnemy;
+        }
     }
 
     IEnumerator StunEnemy(GameObject enemy)
@@ -47,23 +48,25 @@ public class StunBandagePowerup : PowerupBase
         Transform enemyTrans = enemy.transform;
 
         _enemies.Add(enemy);
-        StartCoroutine(ResumeEnemy(enemy));
 
-        _stunBandageModelInstance = Instantiate(_stunBandageModel) as GameObject;
+        GameObject stunBandageModelInstance = Instantiate(_stunBandageModel) as GameObject;
+        GameObject stunBandageMistEffectInstance = null;
 
         foreach (Collider col in enemy.GetComponents<Collider>())
         {
-            Physics.IgnoreCollision(col, _stunBandageModelInstance.collider);
+            Physics.IgnoreCollision(col, stunBandageModelInstance.collider);
         }
 
         if (_stunBandageMistEffect != null)
         {
-            _stunBandageMistEffectInstance = Instantiate(_stunBandageMistEffect) as GameObject;
-            _stunBandageMistEffectInstance.transform.position = enemyTrans.position;
-            StartCoroutine(MoveParticle(_stunBandageMistEffectInstance.transform));
+            stunBandageMistEffectInstance = Instantiate(_stunBandageMistEffect) as GameObject;
+            stunBandageMistEffectInstance.transform.position = enemyTrans.position;
+            StartCoroutine(MoveParticle(stunBandageMistEffectInstance.transform, stunBandageModelInstance));
         }
 
-        Transform stunBandageTrans = _stunBandageModelInstance.transform;
+        StartCoroutine(ResumeEnemy(enemy, stunBandageModelInstance, stunBandageMistEffectInstance));
+
+        Transform stunBandageTrans = stunBandageModelInstance.transform;
         stunBandageTrans.position = enemyTrans.position;
 
         EnemyEnabled(enemy.transform, false);
@@ -75,13 +78,13 @@ public class StunBandagePowerup : PowerupBase
         }
     }
 
-    IEnumerator ResumeEnemy(GameObject enemy)
+    IEnumerator ResumeEnemy(GameObject enemy, GameObject stunBandageModelInstance, GameObject stunBandageMistEffectInstance)
     {
         yield return new WaitForSeconds(5.0f);
 
         Transform enemyTrans = enemy.transform;
-        enemyTrans.position = _stunBandageModelInstance.transform.position;
-        Destroy(_stunBandageModelInstance);
+        enemyTrans.position = stunBandageModelInstance.transform.position;
+        Destroy(stunBandageModelInstance);
         EnemyEnabled(enemyTrans, true);
 
         if (_tornBandageModelEffect != null)
@@ -91,16 +94,19 @@ public class StunBandagePowerup : PowerupBase
             Destroy(removeBandageEffectInstance, removeBandageEffectInstance.particleSystem.duration + .1f);
         }
 
-        _stunBandageMistEffectInstance.particleSystem.Stop();
-        Destroy(_stunBandageMistEffectInstance, _stunBandageMistEffectInstance.particleSystem.duration + .1f);
+        if (stunBandageMistEffectInstance != null)
+        {
+            stunBandageMistEffectInstance.particleSystem.Stop();
+            Destroy(stunBandageMistEffectInstance, stunBandageMistEffectInstance.particleSystem.duration + .1f);
+        }
         _enemies.Remove(enemy);
     }
 
-    IEnumerator MoveParticle(Transform effectTrans)
+    IEnumerator MoveParticle(Transform effectTrans, GameObject stunBandageModelInstance)
     {
-        while (_stunBandageModelInstance != null)
+        while (stunBandageModelInstance != null)
         {
-            effectTrans.position = _stunBandageModelInstance.transform.position;
+            effectTrans.position = stunBandageModelInstance.transform.position;
             yield return new WaitForEndOfFrame();
         }
     }
@@ -159,8 +165,9 @@ public class StunBandagePowerup : PowerupBase
 
     void OnBandageManagerBandageShot(Bandage bandage)
     {
-        _hitObject = bandage.EndPoint.GetComponent<HitObject>();
-        _hitObject.OnHitEnemy += OnBandageHitEnemy;
+        HitObject hitObject = bandage.EndPoint.GetComponent<HitObject>();
+        hitObject.OnHitEnemy += OnBandageHitEnemy;
+        _hitObjects.Add(hitObject);
     }
 
     void OnBandageHitEnemy(HitObject hitObject, EnemyHitPoints enemy)

@@ -394,6 +394,58 @@ public class StoreTests : GameTest
     }
 
     [Fact]
+    public void StunBandageStunsTwoEnemiesEachForItsOwnTimeAndNoneOnceRemoved()
+    {
+        BootGame();
+        Inventory.SetItemGained(Items.StunBandage, 2);
+        BandageManager bandages = BandagePlayer();
+        PowerupBarUI bar = PowerupBar();
+        PowerupsHandler handler = bar.GetComponent<PowerupsHandler>();
+        handler._stunBandageModelPrefab = Host.NewPrefab("StunModel").AddComponent<SphereCollider>().gameObject;
+        handler._stunBandageMistEffectPrefab = Effect("Mist");
+        handler._tornBandageModelEffectPrefab = Effect("TornBandage");
+        Bandage shot = null;
+        bandages.OnBandageShot += bandage => shot = bandage;
+        GameObject[] enemies = { StunnableEnemy(3f), StunnableEnemy(-3f), StunnableEnemy(0f) };
+        bar.StunBandage();
+
+        for (int i = 0; i < 2; i++)
+        {
+            bandages.ShootNewBandage(Camera.main.WorldToScreenPoint(enemies[i].transform.position));
+            shot.EndPoint.gameObject.SendMessage("OnCollisionEnter", new Collision(enemies[i].collider));
+            Host.Step(100);
+        }
+        Host.Step(60);
+        Assert.Equal(new Vector3(3f, 4f, 0f), enemies[0].transform.position);
+        Assert.True(enemies[0].collider.enabled);
+        Assert.False(enemies[1].collider.enabled);
+        Assert.NotNull(Clone("StunModel"));
+        Host.Step(100);
+        Assert.True(enemies[1].collider.enabled);
+
+        bandages.ShootNewBandage(Camera.main.WorldToScreenPoint(enemies[2].transform.position));
+        Bandage early = shot;
+        bandages.ShootNewBandage(Camera.main.WorldToScreenPoint(enemies[2].transform.position));
+        bandages.GetComponent<StunBandagePowerup>().DestroyPowerup();
+        early.EndPoint.gameObject.SendMessage("OnCollisionEnter", new Collision(enemies[2].collider));
+        Assert.True(enemies[2].collider.enabled);
+        Host.Step();
+        bar.StunBandage();
+        bandages.GetComponent<StunBandagePowerup>().DestroyPowerup();
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    private static GameObject StunnableEnemy(float x)
+    {
+        GameObject enemy = NewObject("Mummy", false, typeof(BoxCollider), typeof(Rigidbody), typeof(EnemyHitPoints));
+        enemy.layer = LayerMask.NameToLayer("Enemies");
+        enemy.transform.position = new Vector3(x, 4f, 0f);
+        enemy.rigidbody.isKinematic = true;
+        enemy.SetActive(true);
+        return enemy;
+    }
+
+    [Fact]
     public void FloatingBalloonPullsThePlayerUpUntilTappedThenPopsAndUsesOne()
     {
         BootGame();
