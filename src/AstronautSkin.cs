@@ -69,6 +69,7 @@ public class AstronautSkin : SkinBase
 
     protected override void RemoveSkinExtra(bool skinDisplayOnly)
     {
+        _changeLights = false;
         Destroy(_maduUfoInstance);
         ShowMaduLamp(_maduLamp);
 
@@ -89,7 +90,7 @@ public class AstronautSkin : SkinBase
         {
             Color randomColor = new Color(Random.Range(0f, 1f), Random.Range(0f, 1f), Random.Range(0f, 1f));
 
-            while (_ufoLight.color != randomColor)
+            while (_changeLights && _ufoLight.color != randomColor)
             {
                 _ufoLight.color = Color.Lerp(_ufoLight.color, randomColor, Time.deltaTime);
                 yield return new WaitForFixedUpdate();
