@@ -157,6 +157,7 @@ public class Bandage : MonoBehaviour
     private void DestroyBandage(float seconds)
     {
         if (_onDestroy != null) _onDestroy(this);
+        _onDestroy = null;
         if(this != null && gameObject != null) 
             Destroy(gameObject, seconds);
     }
