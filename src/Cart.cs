@@ -40,12 +40,14 @@ public class Cart : MonoBehaviour
         {
             Debug.LogError(string.Format("Cart {0} has no cart object set! Disabling...", this.name));
             gameObject.SetActive(false);
+            return;
         }
 
         if (_wheel == null)
         {
             Debug.LogError(string.Format("Cart {0} has no wheel object set! Disabling...", this.name));
             gameObject.SetActive(false);
+            return;
         }
         _cartRigidBody = _cart.rigidbody;
         _wheelRigidBody = _wheel.rigidbody; 
