@@ -81,7 +81,7 @@ public class GraphicsQuality : MonoBehaviour
         ParticleSystem[] particleSystems = FindObjectsOfType<ParticleSystem>() as ParticleSystem[];
         foreach (ParticleSystem ps in particleSystems)
         {
-            ps.maxParticles = Mathf.RoundToInt(ps.maxParticles / 3);
+            ps.maxParticles = Mathf.RoundToInt(ps.maxParticles / 3f);
         }
 
         _directionalLightInstance = Instantiate(_directionalLight) as GameObject;
