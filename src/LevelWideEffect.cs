@@ -10,6 +10,7 @@ public class LevelWideEffect : MonoBehaviour
 
     public void SetEffect(ParticleSystem sceneEffect)
     {
+        _sceneEffect = sceneEffect;
         _sceneEffectTrans = _sceneEffect.transform;
         _sceneEffect.Play(true);
     }
