@@ -62,6 +62,7 @@ public class StrongBandagePowerup : PowerupBase
 
         bandage.GetComponent<LineRenderer>().material = _strongBandageMaterial;
         bandage.HitObject.OnHitEnemy += OnBandageHitEnemy;
+        bandage.EndPoint.GetComponent<HitObject>()._hitStrength = 4;
 
         if (_strongBandageEffectPrefab == null)
         {
@@ -73,8 +74,6 @@ public class StrongBandagePowerup : PowerupBase
         {
             return;
         }
-
-        bandage.EndPoint.GetComponent<HitObject>()._hitStrength = 4;
 
         StartCoroutine(MoveEffect(bandageEffect.transform, bandage.EndPoint));
     }
