@@ -25,10 +25,8 @@ public class ParseHelpers
         {
             Debug.LogError("Something went wrong while saving data!");
             if (onFailed != null)
-            {
                 onFailed(ParseError.UserCancelled, "ERROR: User Cancelled!");
-                return true;
-            }
+            return true;
         }
 
         return false;
@@ -40,10 +38,8 @@ public class ParseHelpers
         {
             Debug.LogError("Something went wrong while saving data!");
             if (onFailed != null)
-            {
                 onFailed(ParseError.FaultedProcess, string.Format("ERROR: {0}", task.Exception.ToString()));
-                return true;
-            }
+            return true;
         }
         return false;
     }

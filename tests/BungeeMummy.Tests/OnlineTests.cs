@@ -61,6 +61,10 @@ public class OnlineTests : GameTest
         Dialog("Are you sure you want to Sign Out").OnOkButtonPress();
         Assert.False(Accounts.GoogleGameService.IsSignedIn);
         Assert.False(Accounts.Parse.IsSignedIn);
+
+        bool signedIn = false;
+        Host.Run(() => Accounts.Parse.SignIn(PLAYER_ID, "wrong", () => signedIn = true, null));
+        Assert.False(signedIn || Accounts.Parse.IsSignedIn);
     }
 
     [Fact]
