@@ -204,7 +204,8 @@ public class InventoryDataManager
 
         // Nothing in the Cloud yet for this Player
         // Keep the local inventory there
-        SaveToCloud();
+        if (error.Contains("STATUS_STATE_KEY_NOT_FOUND"))
+            SaveToCloud();
 
         if (_onDone != null)
             _onDone();

@@ -153,13 +153,14 @@ public class PlayerDataManager
             return;
         }
 
-        if (saveType != DataProcessType.LocalOnly)
+        if (saveType != DataProcessType.CloudOnly)
         {
-            Load(DataProcessType.CloudOnly, null, null);
-            return;
+            SaveToLocal();
+            if (saveType == DataProcessType.LocalOnly)
+                return;
         }
 
-        SaveToLocal();
+        Load(DataProcessType.CloudOnly, null, null);
     }
 
     public void Delete(DataProcessType deleteType)
@@ -301,10 +302,14 @@ public class PlayerDataManager
 
         // Google Play Games couldn't find anything on this Player
         // Assume that this is a new Player
-        _cloudData = new PlayerData();
+        if (error.Contains("STATUS_STATE_KEY_NOT_FOUND"))
+        {
+            _cloudData = new PlayerData();
+            ReconcileData();
 
-        // Save New PlayerData to Google Play Games
-        SaveToCloud();
+            // Save New PlayerData to Google Play Games
+            SaveToCloud();
+        }
 
         if (_onDone != null)
             _onDone();

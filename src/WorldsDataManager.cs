@@ -168,6 +168,8 @@ public class WorldsDataManager {
                 break;
             
             default:
+                if (saveType == DataProcessType.Both)
+                    SaveToLocal();
                 Load(DataProcessType.CloudOnly);
                 break;
         }
@@ -199,7 +201,7 @@ public class WorldsDataManager {
 
             if (cloudWorld == null)
             {
-                _cloudData.Add(new WorldLevelData(localWorld.World, localWorld.Level, localWorld.HighScore));
+                _cloudData.Add(new WorldLevelData(localWorld.World, localWorld.Level, localWorld.HighScore, localWorld.LeaderboardScore, localWorld.LevelStars));
 				
             }
             else
@@ -214,6 +216,16 @@ public class WorldsDataManager {
                     localWorld.HighScore = cloudWorld.HighScore;
 					
                 }
+
+                if (localWorld.LeaderboardScore > cloudWorld.LeaderboardScore)
+                    cloudWorld.LeaderboardScore = localWorld.LeaderboardScore;
+                else
+                    localWorld.LeaderboardScore = cloudWorld.LeaderboardScore;
+
+                if (localWorld.LevelStars > cloudWorld.LevelStars)
+                    cloudWorld.LevelStars = localWorld.LevelStars;
+                else
+                    localWorld.LevelStars = cloudWorld.LevelStars;
             }
         }
 
@@ -223,7 +235,7 @@ public class WorldsDataManager {
 
 			if (local == null)
 			{
-				_localData.Add(new WorldLevelData(worldsLevel.World, worldsLevel.Level, worldsLevel.HighScore));
+				_localData.Add(new WorldLevelData(worldsLevel.World, worldsLevel.Level, worldsLevel.HighScore, worldsLevel.LeaderboardScore, worldsLevel.LevelStars));
 				
 			}
         }
@@ -445,8 +457,12 @@ public class WorldsDataManager {
     {
         Debug.Log(string.Format("Worlds data failed to load: {0}", error));
 
-        _cloudData = new List<WorldLevelData>();
-        SaveToCloud();
+        if (error.Contains("STATUS_STATE_KEY_NOT_FOUND"))
+        {
+            _cloudData = new List<WorldLevelData>();
+            ReconcileData();
+            SaveToCloud();
+        }
 
 		if(_onDone != null)
 		{

@@ -73,7 +73,9 @@ public static class PlayGameServices
 			if (error == null)
 			{
 				var player = CurrentPlayer();
-				if (player.CloudData.TryGetValue(key, out data))
+				if (!_reachable)
+					error = "STATUS_NETWORK_ERROR_NO_DATA: the cloud cannot be reached";
+				else if (player.CloudData.TryGetValue(key, out data))
 					player.StateData[key] = data;
 				else
 					error = string.Format("STATUS_STATE_KEY_NOT_FOUND: no data for key {0}", key);

@@ -22,6 +22,7 @@ public class OnlineTests : GameTest
     {
         UIController ui = BootWithUI();
         Data.Inventory.SetItemGained(Items.Scarab, 120);
+        Data.PlayerData.SetHighscore(300);
         ui.ShowSettings();
         UISettingsController settings = Object.FindObjectOfType<UISettingsController>();
         settings.SetGoogleSignInValue();
@@ -34,6 +35,7 @@ public class OnlineTests : GameTest
         Assert.True(Accounts.GoogleGameService.IsSignedIn);
         Assert.True(Data.GameSettings.Get("GoogleGameAuthAccepted", false));
         Assert.Equal(120, LoadSlot<InventoryDataManager.InventoryItemData[]>(Slots.Inventory).Single(i => i.Item == Items.Scarab).Amount);
+        Assert.Equal(300, LoadSlot<PlayerDataManager.PlayerData>(Slots.PlayerData).Highscore);
         Assert.NotNull(Object.FindObjectOfType<UISignUpHandler>());
         Assert.True(GetField<Transform>(ui, "_activityIndicatorInstance") == null);
         Assert.Empty(Host.ScriptExceptions);
@@ -398,13 +400,17 @@ public class OnlineTests : GameTest
         WorldLevel one = new WorldLevel(LevelSequence.Worlds.Temple, Levels.LevelOne);
         WorldLevel two = new WorldLevel(LevelSequence.Worlds.Temple, Levels.LevelTwo);
         SaveSlot(Slots.PlayerData, new PlayerDataManager.PlayerData { Highscore = 900, ClaimedAchievements = new[] { Achievement.Speedy } });
-        SaveSlot(Slots.WorldSettings, new[] { new WorldsDataManager.WorldLevelData(one, 800), new WorldsDataManager.WorldLevelData(two, 500) });
+        WorldLevel three = new WorldLevel(LevelSequence.Worlds.Temple, Levels.LevelThree);
+        SaveSlot(Slots.WorldSettings, new[] { new WorldsDataManager.WorldLevelData(one, 800), new WorldsDataManager.WorldLevelData(two, 500, 40, WorldsDataManager.LevelStars.ThreeStars) });
         PlayerDataManager player = Data.PlayerData;
         player.SetHighscore(300);
         player.SetAchievementClaimed(Achievement.Spiked);
         player.Save(DataProcessType.LocalOnly);
         WorldsDataManager worlds = Data.Worlds;
         worlds.UnlockWorldLevel(one, 1200);
+        worlds.UpdateStars(one, WorldsDataManager.LevelStars.TwoStars);
+        worlds.UnlockWorldLevel(three, 700);
+        worlds.UpdateLeaderboardScore(three, 60);
         worlds.Save(DataProcessType.LocalOnly);
 
         Host.Run(() => Data.Init(null));
@@ -415,6 +421,35 @@ public class OnlineTests : GameTest
         Assert.Equal(500, worlds.GetHighscore(two));
         Assert.Equal(new[] { Achievement.Speedy, Achievement.Spiked }, LoadSlot<PlayerDataManager.PlayerData>(Slots.PlayerData).ClaimedAchievements);
         Assert.Equal(1200, LoadSlot<WorldsDataManager.WorldLevelData[]>(Slots.WorldSettings).Single(w => w.Level == one.Level).HighScore);
+        Assert.Equal(WorldsDataManager.LevelStars.ThreeStars, worlds.GetStars(two));
+        Assert.Equal(40, worlds.GetLeaderboardScore(two));
+        Assert.Equal(WorldsDataManager.LevelStars.TwoStars, LoadSlot<WorldsDataManager.WorldLevelData[]>(Slots.WorldSettings).Single(w => w.Level == one.Level).LevelStars);
+        Assert.Equal(60, LoadSlot<WorldsDataManager.WorldLevelData[]>(Slots.WorldSettings).Single(w => w.Level == three.Level).LeaderboardScore);
+    }
+
+    [Fact]
+    public void ACloudLoadThatFailsLeavesTheCloudSlotsAsTheyWereAndStillSavesLocally()
+    {
+        BootGame();
+        SignInToGoogle();
+        WorldLevel one = new WorldLevel(LevelSequence.Worlds.Temple, Levels.LevelOne);
+        SaveSlot(Slots.PlayerData, new PlayerDataManager.PlayerData { Highscore = 900 });
+        SaveSlot(Slots.WorldSettings, new[] { new WorldsDataManager.WorldLevelData(one, 800) });
+        SaveSlot(Slots.Inventory, new[] { new InventoryDataManager.InventoryItemData(Items.Scarab, 500) });
+        PlayGameServices.SetServerReachable(false);
+
+        Host.Run(() => Data.Init(null));
+        Data.PlayerData.SetHighscore(300);
+        Data.PlayerData.Save(DataProcessType.Both);
+        Data.Worlds.UnlockWorldLevel(one, 200);
+        Data.Worlds.Save(DataProcessType.Both);
+        PlayGameServices.SetServerReachable(true);
+
+        Assert.Equal(900, LoadSlot<PlayerDataManager.PlayerData>(Slots.PlayerData).Highscore);
+        Assert.Equal(800, LoadSlot<WorldsDataManager.WorldLevelData[]>(Slots.WorldSettings).Single().HighScore);
+        Assert.Equal(500, LoadSlot<InventoryDataManager.InventoryItemData[]>(Slots.Inventory).Single().Amount);
+        Assert.Equal(300, new LocalDataHandler("PLAYERDATA.settings").LoadFile<PlayerDataManager.PlayerData>().Highscore);
+        Assert.Equal(200, new LocalDataHandler("WORLDSDATA.settings").LoadFile<WorldsDataManager.WorldLevelData[]>().Single().HighScore);
     }
 
     [Fact]
