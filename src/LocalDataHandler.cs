@@ -42,10 +42,16 @@ public class LocalDataHandler
 		cryptic.IV = ASCIIEncoding.ASCII.GetBytes(ENCRYPTION_KEY);
 		var cs = new CryptoStream(stream, cryptic.CreateEncryptor(), CryptoStreamMode.Write);
 
-		formatter.Serialize(cs, data);
+		try
+		{
+			formatter.Serialize(cs, data);
 
-		cs.Close();
-		stream.Close();
+			cs.Close();
+		}
+		finally
+		{
+			stream.Close();
+		}
 	}
 
 	public T LoadFile<T>()
@@ -69,9 +75,15 @@ public class LocalDataHandler
 		BinaryFormatter formatter = new BinaryFormatter();
 		formatter.Binder = new LocalDataBinder(typeof(T).Assembly);
 
-		T data = (T)formatter.Deserialize(cs);
-		
-		stream.Close();
+		T data;
+		try
+		{
+			data = (T)formatter.Deserialize(cs);
+		}
+		finally
+		{
+			stream.Close();
+		}
 		
 		return data;
 	}
