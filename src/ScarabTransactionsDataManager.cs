@@ -64,6 +64,7 @@ public class ScarabTransactionsDataManager
     {
         // Save to Parse
         var parseTransactions = new List<ScarabTransaction>();
+        var uploadedData = new List<ScarabTransactionData>(_localData);
         var tempACL = _parseHandler.GetACL(SignInManager.Instance.Parse.CurrentUser, false, false, false, false);
 
         foreach (var data in _localData)
@@ -77,7 +78,7 @@ public class ScarabTransactionsDataManager
             parseTransactions.Add(parseTransaction);
         }
 
-        _parseHandler.AddTransactions(parseTransactions.ToArray(), OnParseTransactionSuccess, OnParseTransactionFailed);
+        _parseHandler.AddTransactions(parseTransactions.ToArray(), () => OnParseTransactionSuccess(uploadedData), OnParseTransactionFailed);
     }
 
     private void LoadFromLocal()
@@ -122,7 +123,7 @@ public class ScarabTransactionsDataManager
 
     public void Delete(DataProcessType deleteType)
     {
-        if (deleteType == DataProcessType.LocalOnly)
+        if (deleteType != DataProcessType.CloudOnly)
             DeleteLocalFile();
     }
 
@@ -133,10 +134,10 @@ public class ScarabTransactionsDataManager
     #endregion
 
     #region EVENT HANDLERS
-    private void OnParseTransactionSuccess()
+    private void OnParseTransactionSuccess(List<ScarabTransactionData> uploadedData)
     {
         Debug.Log("Saved Transactions!");
-        _localData.Clear();
+        _localData.RemoveAll(uploadedData.Contains);
         SaveToLocal();
     }
 
