@@ -165,7 +165,7 @@ public class PlayerDataManager
 
     public void Delete(DataProcessType deleteType)
     {
-        if (deleteType == DataProcessType.LocalOnly)
+        if (deleteType != DataProcessType.CloudOnly)
             DeleteLocalFile();
     }
 

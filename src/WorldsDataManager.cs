@@ -180,6 +180,7 @@ public class WorldsDataManager {
         switch (deleteType)
         {
             case DataProcessType.LocalOnly:
+            case DataProcessType.Both:
                 DeleteLocalFile();
                 break;
 
