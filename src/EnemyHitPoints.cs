@@ -150,6 +150,7 @@ public class EnemyHitPoints : MonoBehaviour
 		// Enable the enemies actions
 		EnemyActions(true);
 
+		CurrentHitPoints = _startingHitPoints;
 		IsAlive = true;
 	}
 

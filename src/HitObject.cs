@@ -237,8 +237,14 @@ public class HitObject : MonoBehaviour
         }
         else if (gameObject.layer == LayerMask.NameToLayer("Traps"))
         {
-            CheckEnemyHit(hitObject);
-            CheckPlayerHit(hitObject);
+            if (hitObject.layer == LayerMask.NameToLayer("Player"))
+            {
+                CheckPlayerHit(hitObject);
+            }
+            else
+            {
+                CheckEnemyHit(hitObject);
+            }
         }
     }
 }

@@ -16,6 +16,11 @@ public class HitOtherOnCollide : MonoBehaviour
         collider.OnEnter += OnColliderEnter;
     }
 
+    protected void OnDisable()
+    {
+        GetComponent<OnCollider>().OnEnter -= OnColliderEnter;
+    }
+
     void OnColliderEnter(Collision collision)
     {
         int layerMask = 1 << collision.gameObject.layer;

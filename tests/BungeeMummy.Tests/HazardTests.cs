@@ -118,6 +118,8 @@ public class HazardTests : GameTest
         drop._doorsToOpen = new List<AnimatedActivatableObject> { door };
         lamp.SetActive(true);
         GameObject boulder = NewHitObject("Boulder", LayerMask.NameToLayer("Traps"));
+        bool hitOther = false;
+        boulder.GetComponent<HitObject>().OnHitOther += (hit, other) => hitOther = true;
 
         lamp.SendMessage("OnCollisionEnter", new Collision(_player.collider));
         boulder.SendMessage("OnCollisionEnter", new Collision(boss.collider));
@@ -132,6 +134,12 @@ public class HazardTests : GameTest
         Assert.False(boss.GetComponentInChildren<MeshRenderer>().enabled);
         Assert.True(door.GetComponent<Animator>().GetBool("Activated"));
         Assert.True(lamp.GetComponent<HingeJoint>() == null);
+        Assert.False(hitOther);
+        lamp.SendMessage("OnCollisionEnter", new Collision(_player.collider));
+        Assert.Equal(2, _hitPoints.CurrentHitPoints);
+        bossHitPoints.Respawn();
+        boulder.SendMessage("OnCollisionEnter", new Collision(boss.collider));
+        Assert.True(bossHitPoints.IsAlive);
         Assert.Empty(Host.ScriptExceptions);
     }
 
