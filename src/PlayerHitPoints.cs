@@ -210,6 +210,7 @@ public class PlayerHitPoints : MonoBehaviour {
 
 		_trans.rigidbody.isKinematic = false;
 		_trans.rigidbody.WakeUp();
+		CurrentHitPoints = _startingHitPoints;
 		_killing = false;
 
 		if(OnRespawn != null) { 

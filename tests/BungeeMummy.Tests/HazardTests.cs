@@ -50,7 +50,7 @@ public class HazardTests : GameTest
     [Fact]
     public void OutOfLivesTheSaveMeDialogRevivesForScarabsOrAnElixirOnlyWhenThereAreEnough()
     {
-        BuildLevel(0);
+        BuildLevel(0, 2);
         Checkpoint checkpoint = NewCheckpoint(true);
         UISaveMeDialogHandler saveMe = DieToSaveMe();
         Assert.True(GameManager.Instance.PauseGame.IsPaused);
@@ -70,6 +70,7 @@ public class HazardTests : GameTest
         Assert.True(Host.RunUntil(() => saveMe == null && Shown(), 200));
         Assert.Equal(checkpoint.SpawnPoint, _player.transform.position);
         Assert.Equal("0", _livesLabel.text);
+        Assert.Equal(2, _hitPoints.CurrentHitPoints);
 
         inventory.SetItemGained(Items.ElixirOfLife, 1);
         DieToSaveMe().UseElixirOfLife();
@@ -457,7 +458,7 @@ public class HazardTests : GameTest
 
     private UISaveMeDialogHandler DieToSaveMe()
     {
-        _hitPoints.HitPlayer(1);
+        _hitPoints.HitPlayer(_hitPoints.CurrentHitPoints);
         Assert.True(Host.RunUntil(() => Object.FindObjectOfType<UISaveMeDialogHandler>() != null, 100));
         return Object.FindObjectOfType<UISaveMeDialogHandler>();
     }
