@@ -23,6 +23,7 @@ public class EnemyShoot : MonoBehaviour
 
 	private EnemyFollowPath _enemyFollowPath;
 	private EnemyFollowPlayer _enemyFollowPlayer;
+	private int _shootLoop;
 
 	public bool IsShooting { get; private set; }
 	public bool AutoShootAllowed { get; private set; }
@@ -30,8 +31,9 @@ public class EnemyShoot : MonoBehaviour
 	public void AutomaticShoot (bool shoot)
 	{
 		AutoShootAllowed = shoot;
+		_shootLoop++;
 		if (AutoShootAllowed) {
-			StartCoroutine(ShootCoroutine());
+			StartCoroutine(ShootCoroutine(_shootLoop));
 		} 
 	}
 
@@ -40,7 +42,7 @@ public class EnemyShoot : MonoBehaviour
 		// Instantiate a shot from the prefab and set its position to the shoot point
 		Transform shotTrans = (Instantiate(_shotPrefab, 
 		                                   _shootPoint.position, 
-		                                   _shootPoint.localRotation) as GameObject).transform;
+		                                   _shootPoint.rotation) as GameObject).transform;
 
 		// Ignore enemys collission when shot is fired
 		Physics.IgnoreCollision(shotTrans.collider, _rigidBody.collider);
@@ -60,12 +62,12 @@ public class EnemyShoot : MonoBehaviour
 		Destroy(shotTrans.gameObject, _shotLastsFor);
 	}
 
-	private IEnumerator ShootCoroutine()
+	private IEnumerator ShootCoroutine(int loop)
 	{
 		bool disableEnemyMovement = false;
 
-		while (enabled) {
-			while (IsShooting) {
+		while (enabled && loop == _shootLoop) {
+			while (IsShooting && loop == _shootLoop) {
 				// Look at the player
 				FacePlayer();
 
@@ -77,7 +79,7 @@ public class EnemyShoot : MonoBehaviour
 			}
 
 			// Enable movement when not shooting. Done to stop calling every frame
-			if (disableEnemyMovement) {
+			if (disableEnemyMovement && loop == _shootLoop) {
 				disableEnemyMovement = false;
 				EnableEnemyMovement(!disableEnemyMovement);
 			}
@@ -136,7 +138,9 @@ public class EnemyShoot : MonoBehaviour
 
 		if (_rigidBody == null) {
 			// Check if parent has a rigidbody we can use
-			_trans = _trans.parent;
+			if (_trans.parent != null) {
+				_trans = _trans.parent;
+			}
 			_rigidBody = _trans.rigidbody;
 			
 			// Check the rigidbody was found in patent is not still null

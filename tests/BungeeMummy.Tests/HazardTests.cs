@@ -191,14 +191,17 @@ public class HazardTests : GameTest
         hook.AddComponent<HitObject>()._destroyOnHit = false;
         hook.AddComponent<LineRenderer>();
         hook.AddComponent<Grapple>();
-        GameObject archer = NewObject("Archer", false, typeof(SphereCollider), typeof(Rigidbody), typeof(EnemyShoot));
+        GameObject archer = NewObject("Archer", false, typeof(SphereCollider), typeof(Rigidbody), typeof(EnemyShoot), typeof(EnemyHitPoints));
         archer.GetComponent<SphereCollider>().isTrigger = true;
         archer.GetComponent<SphereCollider>().radius = 10f;
         EnemyShoot shoot = archer.GetComponent<EnemyShoot>();
         shoot._shotPrefab = hook;
         shoot._shootPoint = Child(archer, "Bow").transform;
         shoot._shotLastsFor = 20f;
+        EnemyHitPoints archerHitPoints = archer.GetComponent<EnemyHitPoints>();
+        archerHitPoints._killEffect = Child(archer, "Smoke", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         archer.SetActive(true);
+        archerHitPoints.Respawn();
 
         Host.Step(10);
         Assert.Empty(Object.FindObjectsOfType<Grapple>());
@@ -215,6 +218,10 @@ public class HazardTests : GameTest
         Assert.Same(_player.rigidbody, shots[0].GetComponent<FixedJoint>().connectedBody);
         Host.Step(5);
         Assert.True(shots[0].GetComponent<SpringJoint>().spring > 0f);
+        archer.SendMessage("OnTriggerEnter", _player.collider);
+        archerHitPoints.Kill();
+        Host.Step(50);
+        Assert.Equal(3, Object.FindObjectsOfType<Grapple>().Length);
         Assert.Empty(Host.ScriptExceptions);
     }
 
