@@ -21,11 +21,14 @@ public class GravityWell : ActivatableObject
 
     public override void Activate()
     {
-        IsActivated = true;
-        foreach (Rigidbody rb in _objectsInGravityWell)
+        if (!IsActivated)
         {
-            AddWellEffect(rb);
+            foreach (Rigidbody rb in _objectsInGravityWell)
+            {
+                AddWellEffect(rb);
+            }
         }
+        IsActivated = true;
         _wellParticles.Play(true);
 
         _soundEffectsMan.Play();
@@ -36,11 +39,14 @@ public class GravityWell : ActivatableObject
 
     protected override void DeactivateNow()
     {
-        IsActivated = false;
-        foreach (Rigidbody rb in _objectsInGravityWell)
+        if (IsActivated)
         {
-            RemoveWellEffect(rb);
+            foreach (Rigidbody rb in _objectsInGravityWell)
+            {
+                RemoveWellEffect(rb);
+            }
         }
+        IsActivated = false;
         _wellParticles.Stop(true);
 
         _soundEffectsMan.Stop();
@@ -91,7 +97,7 @@ public class GravityWell : ActivatableObject
     {
         int objectLayerMask = (1 << other.gameObject.layer);
 
-        if (_activeOn == ~0 || ((objectLayerMask & _activeOn) != 0 && other.rigidbody != null && !other.isTrigger))
+        if ((_activeOn == ~0 || (objectLayerMask & _activeOn) != 0) && other.rigidbody != null && !other.isTrigger)
         {
             if (_objectsInGravityWell.Find(rb => rb == other.rigidbody) != null)
                 return;
@@ -107,7 +113,7 @@ public class GravityWell : ActivatableObject
     {
         int objectLayerMask = (1 << other.gameObject.layer);
 
-        if (_activeOn == ~0 || ((objectLayerMask & _activeOn) != 0 && other.rigidbody != null && !other.isTrigger))
+        if ((_activeOn == ~0 || (objectLayerMask & _activeOn) != 0) && other.rigidbody != null && !other.isTrigger)
         {
             if (_objectsInGravityWell.Find(rb => rb == other.rigidbody) == null)
                 return;

@@ -372,6 +372,7 @@ public class HazardTests : GameTest
         Rigidbody crate = new GameObject("Crate", typeof(BoxCollider), typeof(Rigidbody)).rigidbody;
 
         well.SendMessage("OnTriggerEnter", crate.collider);
+        well.SendMessage("OnTriggerEnter", new GameObject("Rock", typeof(BoxCollider)).collider);
         Host.Step(5);
         Assert.True(crate.useGravity);
         well.GetComponent<GravityWell>().Activate();
@@ -383,6 +384,7 @@ public class HazardTests : GameTest
         Host.Step(2);
         Assert.True(crate.useGravity);
         Assert.Equal(0f, crate.drag);
+        Assert.Empty(Host.ScriptExceptions);
     }
 
     private CameraController BuildLevelWithCamera(int lives)
