@@ -70,6 +70,7 @@ public class FallingPlatform : MonoBehaviour
         _hasFallingSequenceStarted = false;
 
         collider.enabled = true;
+        _fallingPlatformRigidBody.isKinematic = true;
         _fallingPlatform.position = _originalPosition;
         _fallingPlatform.rotation = _originalRotation;
 
@@ -133,6 +134,7 @@ public class FallingPlatform : MonoBehaviour
     protected void OnCollisionEnter(Collision collision)
     {
         _bandagesAttached.Add(collision.transform.GetComponentInParent<Bandage>());
-        StartCoroutine(FallOff());
+        if (!_hasFallingSequenceStarted)
+            StartCoroutine(FallOff());
     }
 }

@@ -331,6 +331,7 @@ public class HazardTests : GameTest
         slab.tag = "FallingPlatforms";
         FallingPlatform falling = platform.GetComponent<FallingPlatform>();
         falling._warningEffect = Child(platform, "Dust", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        falling._breakingEffect = Child(platform, "Rubble", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         falling._fallOffTimeSeconds = 1f;
         falling._respawnTimeSeconds = 1f;
         platform.SetActive(true);
@@ -340,14 +341,18 @@ public class HazardTests : GameTest
 
         platform.SendMessage("OnCollisionEnter", new Collision(AttachBandage(platform).EndPoint.collider));
         Assert.True(falling._warningEffect.isPlaying);
-        Host.Step(55);
+        Host.Step(30);
+        platform.SendMessage("OnCollisionEnter", new Collision(_player.collider));
+        Host.Step(25);
         Assert.False(platform.collider.enabled);
         Assert.False(slab.rigidbody.isKinematic);
         Assert.Empty(Attached());
         slab.transform.position = new Vector3(0f, -30f, 0f);
+        falling._breakingEffect.Stop();
         Host.Step(50);
         Assert.True(platform.collider.enabled);
         Assert.Equal(Vector3.zero, slab.transform.position);
+        Assert.False(falling._breakingEffect.isPlaying);
 
         cart._cart.SendMessage("OnCollisionEnter", new Collision(AttachBandage(cart._cart).EndPoint.collider));
         wheel.velocity = new Vector3(3f, 0f, 0f);
