@@ -123,6 +123,13 @@ public class EnemyFollowPlayer : MonoBehaviour
 		_hitObject.OnHitPlayer += OnHitPlayer;
 	}
 
+	protected void OnDisable ()
+	{
+		if (_hitObject != null) {
+			_hitObject.OnHitPlayer -= OnHitPlayer;
+		}
+	}
+
 	protected void FixedUpdate ()
 	{
 		// Check the enemy is grounded and that we a following the player and that the distance is greater than 2
