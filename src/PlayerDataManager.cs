@@ -153,14 +153,15 @@ public class PlayerDataManager
             return;
         }
 
-        if (saveType != DataProcessType.CloudOnly)
+        if (saveType != DataProcessType.LocalOnly)
         {
-            SaveToLocal();
-            if (saveType == DataProcessType.LocalOnly)
-                return;
+            if (saveType == DataProcessType.Both)
+                SaveToLocal();
+            Load(DataProcessType.CloudOnly, null, null);
+            return;
         }
 
-        Load(DataProcessType.CloudOnly, null, null);
+        SaveToLocal();
     }
 
     public void Delete(DataProcessType deleteType)
