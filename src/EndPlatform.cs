@@ -30,6 +30,11 @@ public class EndPlatform : ActivatableObject
         if (!IsActivated)
             yield break;
 
+        // Lock any out of Sync Calls from happening
+        if (_isEndingLevel)
+            yield break;
+        _isEndingLevel = true;
+
         GameManager.Instance.LevelProperties.CompleteLevel();
 
         // Send Game Analytics events with the level results
@@ -56,11 +61,6 @@ public class EndPlatform : ActivatableObject
         // Trigger VO
         GetComponent<SoundEffectManager>().Play();
 
-        // Lock any out of Sync Calls from happening
-        if (_isEndingLevel)
-            yield break;
-        _isEndingLevel = true;
-
         // Check achievements
         float levelTimeLeft = GameManager.Instance.LevelProperties.TargetTimeSeconds - GameManager.Instance.LevelProperties.TimeElapsed;
         if (levelTimeLeft > 60)
@@ -70,11 +70,12 @@ public class EndPlatform : ActivatableObject
             DataManager.Instance.Achievements.IncrementAchievement(AchievementsManager.Achievement.PhotoFinish, null);
 
         // A familiar face
-        if (DateTime.Now.AddDays(-1).Day == DataManager.Instance.GameSettings.Get<int>("AchievementFamiliarFaceDate", DateTime.MinValue.Day))
+        DateTime familiarFaceDate = DataManager.Instance.GameSettings.Get<DateTime>("AchievementFamiliarFaceDate", DateTime.MinValue);
+        if (DateTime.Today.AddDays(-1) == familiarFaceDate)
         {
             int daysCount = DataManager.Instance.GameSettings.Get<int>("AchievementFamiliarFaceCount", 0);
             DataManager.Instance.GameSettings.Set<int>("AchievementFamiliarFaceCount", ++daysCount);
-            DataManager.Instance.GameSettings.Set<int>("AchievementFamiliarFaceDate", DateTime.Now.Day);
+            DataManager.Instance.GameSettings.Set<DateTime>("AchievementFamiliarFaceDate", DateTime.Today);
 
             if (daysCount == 10)
                 DataManager.Instance.Achievements.IncrementAchievement(AchievementsManager.Achievement.AFamiliarFace3, null);
@@ -83,10 +84,10 @@ public class EndPlatform : ActivatableObject
             else if (daysCount == 3)
                 DataManager.Instance.Achievements.IncrementAchievement(AchievementsManager.Achievement.AFamiliarFace1, null);
         }
-        else
+        else if (familiarFaceDate != DateTime.Today)
         {
             DataManager.Instance.GameSettings.Set<int>("AchievementFamiliarFaceCount", 0);
-            DataManager.Instance.GameSettings.Set<int>("AchievementFamiliarFaceDate", DateTime.Now.Day);
+            DataManager.Instance.GameSettings.Set<DateTime>("AchievementFamiliarFaceDate", DateTime.Today);
         }
 
         GameManager.Instance.ActionManager.EnableActions(false);

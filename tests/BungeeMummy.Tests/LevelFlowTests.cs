@@ -181,6 +181,12 @@ public class LevelFlowTests : GameTest
 
         _endPlatform.SendMessage("OnTriggerEnter", GameManager.Instance.Player.collider);
         Assert.True(level.IsLevelCompleted);
+        System.IO.TextWriter console = System.Console.Out;
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        _endPlatform.SendMessage("OnTriggerEnter", GameManager.Instance.Player.collider);
+        System.Console.SetOut(console);
+        Assert.DoesNotContain("GA Design event", log.ToString());
         Assert.Equal(33 * 100 + (180 - level.TimeElapsed) * 10, level.TotalPoints);
 
         UIEndLevelHandler screen = null;
@@ -195,6 +201,11 @@ public class LevelFlowTests : GameTest
         Assert.Equal(scarabs + 33, DataManager.Instance.Inventory.GetItemAmount(InventoryDataManager.Items.Scarab));
         Assert.Equal(level.TotalPoints, DataManager.Instance.Worlds.GetHighscore(levelThree));
         Assert.Equal(WorldsDataManager.LevelStars.TwoStars, DataManager.Instance.Worlds.GetStars(levelThree));
+
+        DataManager.Instance.GameSettings.Set("AchievementFamiliarFaceCount", 2);
+        EnterLevel(LevelSequence.Levels.LevelFour);
+        _endPlatform.SendMessage("OnTriggerEnter", GameManager.Instance.Player.collider);
+        Assert.Equal(2, DataManager.Instance.GameSettings.Get("AchievementFamiliarFaceCount", 0));
         Assert.Empty(Host.ScriptExceptions);
     }
 
