@@ -94,9 +94,9 @@ public class AdColonyHandler
 
 	public void ShowAdvert (System.Action<bool> onAdvertFinished)
 	{
-		_onAdvertFinished = onAdvertFinished;
 		if (AdColony.IsVideoAvailable(zoneId)) 
 		{ 
+			_onAdvertFinished = onAdvertFinished;
 			Debug.Log("AdColony triggered playing a video ad."); 
 			AdColony.ShowVideoAd(zoneId); 
 		} 
@@ -111,42 +111,44 @@ public class AdColonyHandler
 
 	public void ShowSaveMeAdvert (System.Action<bool> onAdvertFinished)
 	{
-		_onSaveMeAdvertFinished = onAdvertFinished;
 		if (AdColony.IsV4VCAvailable(zoneSaveMeId)) 
 		{ 
+			_onSaveMeAdvertFinished = onAdvertFinished;
 			Debug.Log("AdColony triggered playing a save me video ad."); 
 			AdColony.ShowV4VC(false, zoneSaveMeId); 
 		} 
 		else 
 		{ 
 			Debug.Log("AdColony tried to trigger playing a save me video ad, but the video is not available yet."); 
-			if (_onSaveMeAdvertFinished != null) {
-				_onSaveMeAdvertFinished(false);
+			if (onAdvertFinished != null) {
+				onAdvertFinished(false);
 			}
 		}
 	}
 
 	public void ShowStoreAdvert (System.Action<bool> onAdvertFinished)
 	{
-		_onStoreAdvertFinished = onAdvertFinished;
 		if (AdColony.IsV4VCAvailable(zoneStoreId)) 
 		{ 
+			_onStoreAdvertFinished = onAdvertFinished;
 			Debug.Log("AdColony triggered playing an earn video ad."); 
 			AdColony.ShowV4VC(false, zoneStoreId); 
 		} 
 		else 
 		{ 
 			Debug.Log("AdColony tried to trigger playing an earn ad, but the video is not available yet."); 
-			if (_onStoreAdvertFinished != null) {
-				_onStoreAdvertFinished(false);
+			if (onAdvertFinished != null) {
+				onAdvertFinished(false);
 			}
 		}
 	}
 
 	private void OnVideoFinished (bool adShown)
 	{
-		if (_onAdvertFinished != null) {
-			_onAdvertFinished(adShown);
+		System.Action<bool> onAdvertFinished = _onAdvertFinished ?? _onSaveMeAdvertFinished ?? _onStoreAdvertFinished;
+		_onAdvertFinished = _onSaveMeAdvertFinished = _onStoreAdvertFinished = null;
+		if (onAdvertFinished != null) {
+			onAdvertFinished(adShown);
 		}
 	}
 }

@@ -78,8 +78,10 @@ public class ShowAdvert : MonoBehaviour {
 	 */
 	public void UpdateCurrency (bool success, string currencyName, int currencyAwarded) {
 	    Debug.Log("OnV4VCResult was Successful: " + success + " Currency Awarded: " + currencyAwarded);
-		DataManager.Instance.Inventory.SetItemGained(InventoryDataManager.Items.Scarab ,currencyAwarded);
-		DataManager.Instance.Inventory.Save(DataProcessType.LocalOnly);
+		if (success) {
+			DataManager.Instance.Inventory.SetItemGained(InventoryDataManager.Items.Scarab ,currencyAwarded);
+			DataManager.Instance.Inventory.Save(DataProcessType.LocalOnly);
+		}
 	}
 	
 	

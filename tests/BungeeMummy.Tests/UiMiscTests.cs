@@ -278,6 +278,7 @@ public class UiMiscTests : GameTest
         Host.Step();
 
         button.SendMessage("OnClick");
+        AdColony.OnV4VCResult(false, "Scarabs", 25);
 
         Assert.Equal(before + 25, DataManager.Instance.Inventory.GetItemAmount(InventoryDataManager.Items.Scarab));
         Assert.False(AdColony.IsVideoAvailable("vz-earn"));
@@ -298,9 +299,15 @@ public class UiMiscTests : GameTest
         adverts.ShowStoreAd(Provider.Random, rewarded.Add);
         AdColony.MakeVideoAvailable("YOUR_ADCOLONY_SAVE_ME_ZONE_ID", "Lives", 1);
         adverts.ShowSaveMeAd(Provider.Random, rewarded.Add);
+        int interstitials = 0;
+        AdColony.MakeVideoAvailable("YOUR_ADCOLONY_ZONE_ID");
+        adverts.AdColony.ShowAdvert(shown => interstitials++);
+        AdColony.MakeVideoAvailable("YOUR_ADCOLONY_STORE_ZONE_ID", "Scarabs", 50);
+        adverts.AdColony.ShowStoreAdvert(rewarded.Add);
 
         Assert.True(interstitialDone);
-        Assert.Equal(new[] { false, false, true }, rewarded);
+        Assert.Equal(1, interstitials);
+        Assert.Equal(new[] { false, false, true, true }, rewarded);
         Assert.False(adverts.AdColony.IsVideoReady(AdColonyHandler.AdvertType.SaveMe));
 
         GameObject screen = NewObject("TestAdverts", true, typeof(TestAdverts));
