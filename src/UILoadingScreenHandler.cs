@@ -30,8 +30,8 @@ public class UILoadingScreenHandler : MonoBehaviour
 	{
 		LevelSequence.WorldLevel currentLevel = GameManager.Instance.LevelSequence.CurrentLevel;
 		List<Hints> hints = _hints.FindAll(delegate(Hints hint) {
-			if (currentLevel.World >= hint.fromWorld && currentLevel.Level >= hint.fromLevel && 
-				currentLevel.World <= hint.toWorld && currentLevel.Level <= hint.toLevel)
+			if ((currentLevel.World > hint.fromWorld || currentLevel.World == hint.fromWorld && currentLevel.Level >= hint.fromLevel) && 
+				(currentLevel.World < hint.toWorld || currentLevel.World == hint.toWorld && currentLevel.Level <= hint.toLevel))
 			{
 				return true;
 			}
@@ -63,7 +63,10 @@ public class UILoadingScreenHandler : MonoBehaviour
 		}
 
 		_showStartButton = showStartButton;
-		levelSequence.OnSceneLoaded += OnSceneLoaded;
+		if (levelSequence != null)
+		{
+			levelSequence.OnSceneLoaded += OnSceneLoaded;
+		}
 		_levelSequence = levelSequence;
 		_loadingText.SetActive(true);
 		_hourGlass.SetActive(true);

@@ -90,6 +90,8 @@ public class LevelFlowTests : GameTest
 
         GameManager.Instance.LevelSequence.ReloadLevel();
         Assert.True(Host.RunUntil(() => _scenesBuilt.FindAll(s => s == "Temple_LevelThree").Count == 2, 20));
+        GameManager.Instance.UIContoller.ShowLoadingScreen(true, true, null);
+        Assert.Equal("Tap to shoot a bandage", Object.FindObjectOfType<UILoadingScreenHandler>()._hintText.text);
 
         Assert.True(AdColony.IsVideoAvailable(ADVERT_ZONE));
         Assert.Equal(100, DataManager.Instance.GameSettings.Get(GameSettings.Setting.ShowAdvertProbability, 0));
