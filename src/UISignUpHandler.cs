@@ -14,6 +14,7 @@ public class UISignUpHandler : MonoBehaviour
 
 	private bool	_isCheckUsernameDone;
 	private bool	_isCheckEmailDone;
+	private bool	_isCheckFailed;
 	private bool	_usernameExists = true;
 	private bool	_emailExists = true;
 	private string	_visualUsername;
@@ -53,9 +54,10 @@ public class UISignUpHandler : MonoBehaviour
 		}
 		_isCheckUsernameDone = false;
 
-		if (_usernameExists)
+		if (_isCheckFailed || _usernameExists)
 		{
-			GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", "Username already exists. Please try again.", "Ok");
+			GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", _isCheckFailed ? "Sign up failed. Please try again." : "Username already exists. Please try again.", "Ok");
+			_isCheckFailed = false;
 
 			foreach(Transform child in _trans)
 			{
@@ -78,9 +80,10 @@ public class UISignUpHandler : MonoBehaviour
 		}
 		_isCheckEmailDone = false;
 		
-		if (_emailExists)
+		if (_isCheckFailed || _emailExists)
 		{
-			GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", "This Email is already being used. Please try again.", "Ok");
+			GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", _isCheckFailed ? "Sign up failed. Please try again." : "This Email is already being used. Please try again.", "Ok");
+			_isCheckFailed = false;
 
 			foreach(Transform child in _trans)
 			{
@@ -118,6 +121,7 @@ public class UISignUpHandler : MonoBehaviour
 
 	private void OnCheckUsernameFailed(ParseHelpers.ParseError errorType, string error)
 	{
+		_isCheckFailed = true;
 		_isCheckUsernameDone = true;
 	}
 	
@@ -138,6 +142,7 @@ public class UISignUpHandler : MonoBehaviour
 	
 	private void OnCheckEmailFailed(ParseHelpers.ParseError errorType, string error)
 	{
+		_isCheckFailed = true;
 		_isCheckEmailDone = true;
 	}
 
@@ -151,5 +156,6 @@ public class UISignUpHandler : MonoBehaviour
 		SignInManager.Instance.GoogleGameService.SignOut();
 		GameManager.Instance.UIContoller.HideActivityIndicator();
 		GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", "Sign up failed. Please try again.", "Ok");
+		Destroy(gameObject);
 	}
 }

@@ -390,6 +390,31 @@ public class OnlineTests : GameTest
         }
         Assert.Equal(1, ParseUser.Query.CountAsync().Result);
         Assert.False(Accounts.Parse.IsSignedIn);
+
+        System.Func<int> failures = () => Object.FindObjectsOfType<UIDialogBoxHandler>().Count(dialog => GetField<UILabel>(dialog, "_body").text.StartsWith("Sign up failed."));
+        signUp._username.value = "Nefertiti";
+        Host.Run(signUp.SignUpPressed);
+        Host.Step(5);
+        signUp._username.value = "Ramses";
+        Parse.ParseClient.SetServerReachable(false);
+        Host.Run(signUp.SignUpPressed);
+        Host.Step(5);
+        Assert.Equal(1, failures());
+        Assert.True(signUp._username.gameObject.activeSelf);
+        signUp._email.value = "ramses@example.com";
+        Parse.ParseClient.SetServerReachable(true);
+        Host.Run(signUp.SignUpPressed);
+        Parse.ParseClient.SetServerReachable(false);
+        Host.Step(5);
+        Assert.True(signUp._username.gameObject.activeSelf);
+        Assert.Equal(2, failures());
+        Parse.ParseClient.SetServerReachable(true);
+        Host.Run(() => Accounts.Parse.SignUp(PLAYER_ID, "secret", "mummy@example.com", "mummy", null, null));
+        Accounts.Parse.SignOut();
+        Host.Run(signUp.SignUpPressed);
+        Host.Step(10);
+        Assert.Equal(3, failures());
+        Assert.Null(Object.FindObjectOfType<UISignUpHandler>());
     }
 
     [Fact]
