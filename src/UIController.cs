@@ -170,6 +170,11 @@ public class UIController : MonoBehaviour {
 
     public void ShowActivityIndicator()
     {
+        if (_activityIndicatorInstance != null)
+        {
+            return;
+        }
+
         GameObject activityIndicatorGameObject = Instantiate(_activityIndicatorPrefab) as GameObject;
         _activityIndicatorInstance = activityIndicatorGameObject.transform;
 
@@ -180,7 +185,10 @@ public class UIController : MonoBehaviour {
 
     public void HideActivityIndicator()
     {
-        Destroy(_activityIndicatorInstance.gameObject);
+        if (_activityIndicatorInstance != null)
+        {
+            Destroy(_activityIndicatorInstance.gameObject);
+        }
     }
 
     public void RefreshPowerupBarUI()
