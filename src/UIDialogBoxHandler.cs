@@ -39,8 +39,8 @@ public class UIDialogBoxHandler : MonoBehaviour {
 	
 	public void SetPause(bool pause)
 	{
-		_isPaused = pause;
-		if (pause && !GameManager.Instance.PauseGame.IsPaused)
+		_isPaused = pause && !GameManager.Instance.PauseGame.IsPaused;
+		if (_isPaused)
 		{
 			GameManager.Instance.PauseGame.Pause(false);
 		}
