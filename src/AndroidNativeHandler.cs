@@ -25,7 +25,14 @@ public class AndroidNativeHandler : MonoBehaviour
         AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject activity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
         AndroidJavaObject window = activity.Call<AndroidJavaObject>("getWindow");
+        if (decorView != null)
+        {
+            decorView.Dispose();
+        }
         decorView = window.Call<AndroidJavaObject>("getDecorView");
+        window.Dispose();
+        activity.Dispose();
+        UnityPlayer.Dispose();
         TurnImmersiveModeOn();
     }
 
