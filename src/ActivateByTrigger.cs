@@ -29,7 +29,7 @@ public class ActivateByTrigger : MonoBehaviour
         }
 
         //We want to store this as the ActivateByTrigger will want to activate the script, but we dont want it to deactivate at the same time
-        _deactivateOnExit = _activatableObject._autoDeactivate;
+        _deactivateOnExit |= _activatableObject._autoDeactivate;
         _activatableObject._autoDeactivate = false;
     }
 
@@ -41,7 +41,7 @@ public class ActivateByTrigger : MonoBehaviour
 
             foreach (Collider c in _collidersActivating)
             {
-                if (!c.bounds.Intersects(c.bounds) || !c.enabled)
+                if (!collider.bounds.Intersects(c.bounds) || !c.enabled)
                 {
                     _objectsToRemove.Add(c);
                 }
@@ -119,7 +119,10 @@ public class ActivateByTrigger : MonoBehaviour
         int i = 1 << other.gameObject.layer;
         if ((_activatedBy == -1) || ((i & _activatedBy) != 0))
         {
-            _collidersActivating.Add(other);
+            if (!_collidersActivating.Contains(other))
+            {
+                _collidersActivating.Add(other);
+            }
             _activatableObject.Activate();
 
         }

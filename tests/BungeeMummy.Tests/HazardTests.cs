@@ -244,6 +244,9 @@ public class HazardTests : GameTest
 
         right.gameObject.SendMessage("OnTriggerEnter", _player.collider);
         Assert.True(Host.RunUntil(open, 50));
+        left.Deactivate();
+        Assert.True(Host.RunUntil(() => !left.IsActivated, 5));
+        left.gameObject.SendMessage("OnTriggerStay", _player.collider);
         left.gameObject.SendMessage("OnTriggerExit", _player.collider);
         Assert.True(Host.RunUntil(() => !open(), 50));
         Assert.False(left.IsActivated);
@@ -256,6 +259,8 @@ public class HazardTests : GameTest
         CameraController camera = BuildLevelWithCamera(3);
         GameObject zone = NewObject("ZoomZone", false, typeof(BoxCollider), typeof(ActivatableCameraFOV), typeof(ActivateByTrigger));
         zone.GetComponent<ActivatableObject>()._autoDeactivate = true;
+        zone.SetActive(true);
+        zone.SetActive(false);
         zone.SetActive(true);
 
         zone.SendMessage("OnTriggerEnter", _player.collider);
