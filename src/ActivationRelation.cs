@@ -121,7 +121,7 @@ public class ActivationRelation : MonoBehaviour
         {
         int count = _actions.FindAll(actionObj => actionObj.IsActivated).Count;
 
-        if (count == _requiresNumberAmount)
+        if (count >= _requiresNumberAmount)
         {
         if (!_isActivationComplete)
         {
@@ -251,18 +251,21 @@ public class ActivationRelation : MonoBehaviour
         {
         Debug.LogWarning(string.Format("No Actions defined for ActivationRelation {0}. Nothing will ever happen. Disabling!", gameObject.name));
         gameObject.SetActive(false);
+        return;
         }
 
         if (_reactions == null || _reactions.Count == 0)
         {
         Debug.LogWarning(string.Format("No Reactions defined for ActivationRelation {0}. Nothing will ever happen. Disabling!", gameObject.name));
         gameObject.SetActive(false);
+        return;
         }
 
         if (_requirements == ActionRequirements.RequiresNumber && _requiresNumberAmount <= 0)
         {
         Debug.LogWarning(string.Format("Requirements for ActivitionRelation {0} is set to ActionRequirements.RequiresNumber, but Requires Number Amount is smaller or equal to 0. Disabling!", gameObject.name));
         gameObject.SetActive(false);
+        return;
         }
 
         if (_activationDelay == 0.0f)

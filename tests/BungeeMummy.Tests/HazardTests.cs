@@ -292,7 +292,7 @@ public class HazardTests : GameTest
             seen.Add(string.Concat(lamps.Select(lamp => lamp.IsActivated ? "1" : "0")));
         }
 
-        Assert.Equal(new[] { "000", "100", "110", "101" }, seen);
+        Assert.Equal(new[] { "000", "100", "110", "111" }, seen);
         Assert.False(broken.activeSelf);
     }
 
