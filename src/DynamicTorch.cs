@@ -93,11 +93,13 @@ public class DynamicTorch : ActivatableObject
 		_particles = GetComponentInChildren<ParticleSystem>();
 		_light = GetComponentInChildren<Light>();
 		_sfx = GetComponentInChildren<SoundEffectManager>();
+		_activatedColour = _torchColour;
 	}
 
 	protected void OnEnable()
 	{
-		_activatedColour = _torchColour;
+		_isChangingColour = false;
+		_stopChangingColour = false;
 		if (IsActivated)
 		{
 			Activate();

@@ -23,6 +23,29 @@ public class EngineDrivenTests : GameTest
     }
 
     [Fact]
+    public void TorchPutOutAndReEnabledLightsInItsOwnColour()
+    {
+        Color flame = new Color(1f, 0.5f, 0f, 1f);
+        GameObject torch = new GameObject("Torch");
+        torch.SetActive(false);
+        Light light = Child(torch, "Flame", typeof(ParticleSystem), typeof(Light)).GetComponent<Light>();
+        ClickSound(torch);
+        torch.AddComponent<DynamicTorch>()._torchColour = flame;
+        torch.SetActive(true);
+        Host.Step(5);
+        torch.SetActive(false);
+        torch.SetActive(true);
+        Assert.True(Host.RunUntil(() => !light.enabled, 2000));
+
+        torch.SetActive(false);
+        torch.SetActive(true);
+        Host.Step(5);
+        torch.GetComponent<DynamicTorch>().Activate();
+        Assert.True(Host.RunUntil(() => light.color == flame, 2000));
+        Assert.Empty(Host.ScriptExceptions);
+    }
+
+    [Fact]
     public void BandageEndPointSticksOnlyToItsLayers()
     {
         BandageEndPoint endPoint = new GameObject("EndPoint").AddComponent<BandageEndPoint>();
