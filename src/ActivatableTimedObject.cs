@@ -72,7 +72,7 @@ public class ActivatableTimedObject : ActivatableObject
 
     private IEnumerator UpdateTimerCoroutine()
     {
-        while (IsActivated)
+        while (IsActivated && _time > 0)
         {
             yield return new WaitForSeconds(1);
            _time--;
