@@ -32,7 +32,7 @@ public class ActivatableSpawnableObject : ActivatableObject
 
     private string ErrorChecks()
     {
-        if (_spawnableObject == null)
+        if (_spawnableObject == null || _spawnableObject.spawnableObject == null)
         {
             return string.Format("Spawnable Object Prefab is not assigned on {0}.", gameObject.name);
         }
