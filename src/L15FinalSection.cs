@@ -29,7 +29,6 @@ public class L15FinalSection : ActivatableObject
             foreach (var light in _lights)
             {
                 light.color = Color.Lerp(light.color, Color.black, 0.1f);
-                yield return new WaitForEndOfFrame();
             }
             yield return new WaitForEndOfFrame();
         }
