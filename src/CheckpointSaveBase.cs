@@ -23,7 +23,7 @@ public abstract class CheckpointSaveBase : MonoBehaviour
 		StorePropertiesOnAwake();
 	}
 
-	protected void OnDisable()
+	protected void OnDestroy()
 	{
 		foreach (Checkpoint checkPoint in _checkPoints)
 		{
