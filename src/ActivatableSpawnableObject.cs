@@ -86,6 +86,7 @@ public class ActivatableSpawnableObject : ActivatableObject
             Debug.LogError(ErrorChecks());
         }
 
+        _isSpawning = false;
         if (IsActivated)
         {
             Activate();

@@ -324,6 +324,10 @@ public class HazardTests : GameTest
 
         Assert.Equal(2, crates().Length);
         Assert.True(Host.RunUntil(() => crates().Length == 0, 200));
+        spawner.Activate();
+        spawner.gameObject.SetActive(false);
+        spawner.gameObject.SetActive(true);
+        Assert.True(Host.RunUntil(() => crates().Length == 3, 100));
         Assert.Empty(Host.ScriptExceptions);
     }
 
