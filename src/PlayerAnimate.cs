@@ -17,6 +17,7 @@ public class PlayerAnimate : MonoBehaviour {
 	private Animator _anim;
 	private float _idleAnimFrequencyMax;
 	private bool _isIdleAnimating = true;
+	private int _idleLoop;
 	private Rigidbody _rigidBody;
 	private ParticleSystem _trailEffect;
 
@@ -24,9 +25,9 @@ public class PlayerAnimate : MonoBehaviour {
 	/// Coroutine used to animate idle player animations
 	/// </summary>
 	/// <returns>The idle.</returns>
-	private IEnumerator AnimateIdle() {
+	private IEnumerator AnimateIdle(int loop) {
 
-		while(_isIdleAnimating == true) {
+		while(_isIdleAnimating == true && loop == _idleLoop) {
 
 			float waitNext = UnityEngine.Random.Range(_idleAnimationFrequency, _idleAnimFrequencyMax);
 			int nextAnim = UnityEngine.Random.Range(0, _idleAnimatorTriggers.Count);
@@ -44,7 +45,7 @@ public class PlayerAnimate : MonoBehaviour {
 
 	public void ResumeIdleAnimations() {
 		_isIdleAnimating = true;
-		StartCoroutine( AnimateIdle() );
+		StartCoroutine( AnimateIdle(++_idleLoop) );
 	}
 
 	/// <summary>
@@ -83,7 +84,7 @@ public class PlayerAnimate : MonoBehaviour {
 	protected void OnEnable() {
 
 		_idleAnimFrequencyMax = _idleAnimationFrequency * 2;
-		StartCoroutine( AnimateIdle () );
+		StartCoroutine( AnimateIdle (++_idleLoop) );
 		StartCoroutine( ShowParticles() );
 
 	}
