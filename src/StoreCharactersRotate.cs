@@ -10,7 +10,6 @@ public class StoreCharactersRotate : MonoBehaviour {
         _trans = transform;
     }
     void Update() {
-        transform.Rotate(Vector3.up * _speed * Time.deltaTime );
         float tt = Time.realtimeSinceStartup;
         _deltaTime = tt - _previousRealTimeSinceStartup;
          _previousRealTimeSinceStartup = tt;
