@@ -11,6 +11,11 @@ public class L15ChameleonDropLampOnDeath : MonoBehaviour
         _enemyHitPoints.OnEnemyDeath += OnBossDeath;
     }
 
+    protected void OnDisable()
+    {
+        _enemyHitPoints.OnEnemyDeath -= OnBossDeath;
+    }
+
     private void OnBossDeath()
     {
         Destroy(GetComponent<HitOtherOnCollide>());
