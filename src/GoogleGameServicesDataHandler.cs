@@ -11,6 +11,9 @@ public class GoogleGameServicesDataHandler
         Inventory = 2
     }
 
+    // The status a load fails with when the slot holds nothing yet
+    public const string SLOT_NOT_FOUND = "STATUS_STATE_KEY_NOT_FOUND";
+
     #region FIELDS
     private Slots _slot;
 

@@ -204,7 +204,7 @@ public class InventoryDataManager
 
         // Nothing in the Cloud yet for this Player
         // Keep the local inventory there
-        if (error.Contains("STATUS_STATE_KEY_NOT_FOUND"))
+        if (error.Contains(GoogleGameServicesDataHandler.SLOT_NOT_FOUND))
             SaveToCloud();
 
         if (_onDone != null)

@@ -303,7 +303,7 @@ public class PlayerDataManager
 
         // Google Play Games couldn't find anything on this Player
         // Assume that this is a new Player
-        if (error.Contains("STATUS_STATE_KEY_NOT_FOUND"))
+        if (error.Contains(GoogleGameServicesDataHandler.SLOT_NOT_FOUND))
         {
             _cloudData = new PlayerData();
             ReconcileData();

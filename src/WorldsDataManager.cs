@@ -458,7 +458,7 @@ public class WorldsDataManager {
     {
         Debug.Log(string.Format("Worlds data failed to load: {0}", error));
 
-        if (error.Contains("STATUS_STATE_KEY_NOT_FOUND"))
+        if (error.Contains(GoogleGameServicesDataHandler.SLOT_NOT_FOUND))
         {
             _cloudData = new List<WorldLevelData>();
             ReconcileData();
