@@ -17,7 +17,7 @@ public class AndroidNativeHandler : MonoBehaviour
     //Make Immersive mode work for android Kit Kat
     void TurnImmersiveModeOn()
     {
-        decorView.Call("setSystemUiVisibility", 0x1000 | 0x4 | 0x2);
+        decorView.Call("setSystemUiVisibility", SYSTEM_UI_FLAG_IMMERSIVE_STICKY | SYSTEM_UI_FLAG_FULLSCREEN | SYSTEM_UI_FLAG_HIDE_NAVIGATION);
     }
 
     protected void OnEnable()

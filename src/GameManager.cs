@@ -71,12 +71,12 @@ public class GameManager : MonoBehaviour
         }
     }
 
-	private TapGesture _globalPressGesture;
+	private TapGesture _globalTapGesture;
 	public TapGesture GlobalTapGesture
 	{
 		get
 		{
-			if (_globalPressGesture == null)
+			if (_globalTapGesture == null)
 			{
 				GameObject levelAreas = GameObject.FindGameObjectWithTag("LevelAreas");
 
@@ -85,10 +85,10 @@ public class GameManager : MonoBehaviour
 					return null;
 				}
 
-				_globalPressGesture = levelAreas.GetComponent<TapGesture>();
+				_globalTapGesture = levelAreas.GetComponent<TapGesture>();
 			}
 
-			return _globalPressGesture;
+			return _globalTapGesture;
 		}
 	}
 

@@ -93,9 +93,9 @@ public class ScarabTransactionsDataManager
 
         _localData = new List<ScarabTransactionData>(data);
 
-        foreach (var data2 in _localData)
+        foreach (var transaction in _localData)
         {
-            Debug.Log(String.Format("LOCAL SCARAB TRANS: {0} {1}", data2.ScarabAmount, data2.Reason));
+            Debug.Log(String.Format("LOCAL SCARAB TRANS: {0} {1}", transaction.ScarabAmount, transaction.Reason));
         }
     }
 
