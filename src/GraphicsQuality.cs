@@ -55,7 +55,7 @@ public class GraphicsQuality : MonoBehaviour
             sprite.gameObject.SetActive(true);
         }
 
-        ParticleSystem[] particleSystems = FindObjectsOfType<ParticleSystem>() as ParticleSystem[];
+        ParticleSystem[] particleSystems = FindObjectsOfType<ParticleSystem>();
         foreach (ParticleSystem ps in particleSystems)
         {
             ps.maxParticles = ps.maxParticles * 3;
@@ -78,7 +78,7 @@ public class GraphicsQuality : MonoBehaviour
             sprite.gameObject.SetActive(false);
         }
 
-        ParticleSystem[] particleSystems = FindObjectsOfType<ParticleSystem>() as ParticleSystem[];
+        ParticleSystem[] particleSystems = FindObjectsOfType<ParticleSystem>();
         foreach (ParticleSystem ps in particleSystems)
         {
             ps.maxParticles = Mathf.RoundToInt(ps.maxParticles / 3f);

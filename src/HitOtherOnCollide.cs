@@ -8,7 +8,7 @@ public class HitOtherOnCollide : MonoBehaviour
     public ParticleSystem _particleEffect = null;
     public SoundEffectManager _soundEffect = null;
     public int amount = 0;
-    public LayerMask _collideWith = (LayerMask)(-1);
+    public LayerMask _collideWith = -1;
 
     protected void OnEnable()
     {

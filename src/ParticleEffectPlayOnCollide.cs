@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class ParticleEffectPlayOnCollide : MonoBehaviour
 {
-    public LayerMask _effectWith = (LayerMask)(-1);
+    public LayerMask _effectWith = -1;
     public GameObject _collisionEffectPrefab = null;
 
     protected void OnCollisionEnter(Collision collision)

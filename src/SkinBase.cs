@@ -10,7 +10,7 @@ public abstract class SkinBase : MonoBehaviour
 	public Texture2D _maduSkin;
 	public bool _hasBumpEffect = false;
 	public GameObject _bumpEffect;
-	public LayerMask _bumpEffectWith = (LayerMask)(-1);
+	public LayerMask _bumpEffectWith = -1;
 
 	public void ActivateSkin(GameObject phero, GameObject madu, bool skinDisplayOnly)
 	{

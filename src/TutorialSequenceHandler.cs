@@ -4,7 +4,7 @@ using UnityEngine;
 public class TutorialSequenceHandler : MonoBehaviour
 {
     public List<TutorialStepHandler> _tutorialSteps = null;
-    public LayerMask _collideWith = (LayerMask)(-1);
+    public LayerMask _collideWith = -1;
 
     private int _count = 0;
     private bool _initialized = false;
