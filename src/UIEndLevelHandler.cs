@@ -63,8 +63,8 @@ public class UIEndLevelHandler : MonoBehaviour
 		{
 			GameManager.Instance.UIContoller.ShowActivityIndicator();
 			SignInManager.Instance.Facebook.SignIn(
-				new Action(OnFacebookSignInSuccess),
-				new Action(OnFacebookSignInFailed)
+				OnFacebookSignInSuccess,
+				OnFacebookSignInFailed
 			);
 		}
 	}
@@ -203,7 +203,7 @@ public class UIEndLevelHandler : MonoBehaviour
             DataManager.Instance.Worlds.UpdateStars(GameManager.Instance.LevelSequence.CurrentLevel, _starsObtained);
             
             if(_starsObtained == WorldsDataManager.LevelStars.ThreeStars)
-                DataManager.Instance.Worlds.NumberOfThreeStarsInWorldAchievement((GameManager.Instance.LevelSequence.CurrentLevel.World));
+                DataManager.Instance.Worlds.NumberOfThreeStarsInWorldAchievement(GameManager.Instance.LevelSequence.CurrentLevel.World);
 		}
 		
 		int scoreObtained   = GameManager.Instance.LevelProperties.TotalPoints;

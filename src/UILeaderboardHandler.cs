@@ -64,7 +64,7 @@ public class UILeaderboardHandler : MonoBehaviour
 		_tab1Button.GetComponentInChildren<UILabel>().text = divName;
 		_tab1DivisionIcon.spriteName = string.Format("{0}{1}", "LeaderboardDivision", div);
 		
-		DataManager.Instance.CheckConnection(new System.Action(this.OnCurrentPlayerConnectionAvailable), new System.Action(this.OnCurrentPlayerConnectionUnavailable));
+		DataManager.Instance.CheckConnection(OnCurrentPlayerConnectionAvailable, OnCurrentPlayerConnectionUnavailable);
 	}
 	
 	private IEnumerator WaitCurrentPlayerCoroutine()
@@ -95,7 +95,7 @@ public class UILeaderboardHandler : MonoBehaviour
 		_tab3Button.defaultColor = _disabledColor;
 		_tab4Button.defaultColor = _disabledColor;
 		
-		DataManager.Instance.CheckConnection(new System.Action(OnTopPlayersConnectionAvailable), new System.Action(OnTopPlayersConnectionUnavailable));
+		DataManager.Instance.CheckConnection(OnTopPlayersConnectionAvailable, OnTopPlayersConnectionUnavailable);
 	}
 	
 	private IEnumerator WaitTopPlayersCoroutine()
@@ -138,7 +138,7 @@ public class UILeaderboardHandler : MonoBehaviour
 		_tab2Button.defaultColor = _disabledColor;
 		_tab3Button.defaultColor = _disabledColor;
 		
-		DataManager.Instance.CheckConnection(new System.Action(this.OnTopFiveConnectionAvailable), new System.Action(this.OnTopFiveConnectionUnavailable));
+		DataManager.Instance.CheckConnection(OnTopFiveConnectionAvailable, OnTopFiveConnectionUnavailable);
 	}
 	
 	public void Close()
@@ -321,17 +321,17 @@ public class UILeaderboardHandler : MonoBehaviour
 		if(_tab1Button.defaultColor == _enabledColor)
 		{
 			_loader.SetActive(true);
-			DataManager.Instance.CheckConnection(new System.Action(OnCurrentPlayerConnectionAvailable), new System.Action(OnCurrentPlayerConnectionUnavailable));
+			DataManager.Instance.CheckConnection(OnCurrentPlayerConnectionAvailable, OnCurrentPlayerConnectionUnavailable);
 		}
 		else if(_tab2Button.defaultColor == _enabledColor)
 		{
 			_loader.SetActive(true);
-			DataManager.Instance.CheckConnection(new System.Action(OnTopPlayersConnectionAvailable), new System.Action(OnTopPlayersConnectionUnavailable));
+			DataManager.Instance.CheckConnection(OnTopPlayersConnectionAvailable, OnTopPlayersConnectionUnavailable);
 		}
 		else if(_tab4Button.defaultColor == _enabledColor)
 		{
 			_loader.SetActive(true);
-			DataManager.Instance.CheckConnection(new System.Action(OnTopFiveConnectionAvailable), new System.Action(OnTopFiveConnectionUnavailable));
+			DataManager.Instance.CheckConnection(OnTopFiveConnectionAvailable, OnTopFiveConnectionUnavailable);
 		}
 	}
 	
@@ -380,8 +380,8 @@ public class UILeaderboardHandler : MonoBehaviour
 		_waitingForCurrentPlayerData = false;
 		DataManager.Instance.Leaderboard.GetCurrentPlayerDivisionList(
 			DataManager.Instance.PlayerData.Highscore,
-			new System.Action(this.OnCurrentPlayerRankLoadSuccess),
-			new System.Action(this.OnCurrentPlayerRankLoadFailed)
+			OnCurrentPlayerRankLoadSuccess,
+			OnCurrentPlayerRankLoadFailed
 		);
 		
 		StartCoroutine(WaitCurrentPlayerCoroutine());
@@ -406,8 +406,8 @@ public class UILeaderboardHandler : MonoBehaviour
 	{
 		_waitingForTopPlayersData = false;
 		DataManager.Instance.Leaderboard.GetTopPlayersList(
-            new System.Action(this.OnTopPlayersLoadSuccess),
-			new System.Action(this.OnTopPlayersLoadFailed)
+            OnTopPlayersLoadSuccess,
+			OnTopPlayersLoadFailed
 		);
 		
 		StartCoroutine(WaitTopPlayersCoroutine());
