@@ -4,7 +4,7 @@ using System;
 public class UIStoreEarnHandler : MonoBehaviour {
     private const int EARN_TOTAL_SCARABS_FROM_ADVERT = 50;                          //The total amount to earn watching an advert
     private const int EARN_TOTAL_SCARABS_FROM_SHARING_ON_FACEBOOK = 20;             //The total amount to earn sharing on Facebook
-    private const int TOTAL_HOURS_BEFORE_REVIEW_ITEMS_IN_FREE = 21600;              //Total seconds of waiting before allow the user to do any of these actions again, watching an advert or posting on Facebook / Inviting Friends (currently 6 hours)
+    private const int TOTAL_SECONDS_BEFORE_REVIEW_ITEMS_IN_FREE = 21600;              //Total seconds of waiting before allow the user to do any of these actions again, watching an advert or posting on Facebook / Inviting Friends (currently 6 hours)
     
     public GameObject _shareOnFacebook;
     public GameObject _watchAdvert;
@@ -53,7 +53,7 @@ public class UIStoreEarnHandler : MonoBehaviour {
 	private void FBShareInternetAvailable() {
 	    double timeFromLastPosting = (DateTime.Now - DataManager.Instance.GameSettings.Get<DateTime>("StoreShareDone", DateTime.Now.AddDays(-1))).TotalSeconds;
         
-        if(timeFromLastPosting >= TOTAL_HOURS_BEFORE_REVIEW_ITEMS_IN_FREE) {
+        if(timeFromLastPosting >= TOTAL_SECONDS_BEFORE_REVIEW_ITEMS_IN_FREE) {
 			if ( SignInManager.Instance.Facebook.IsSignedIn ) {
 				_facebook.WallFeed(null, "Bungee Mummy", "www.game-site.example", "Swing and bungee launch to solve ridiculous puzzles, complete exciting challenges and win real-life 3D printable rewards in this awesome, fast-paced, adventure game.", null, OnShareSucceeded);
 			} else {
@@ -61,7 +61,7 @@ public class UIStoreEarnHandler : MonoBehaviour {
 				SignInManager.Instance.Facebook.SignIn( OnFacebookSignInShareSuccess, OnFacebookSignInFailed );
 			}
         } else {
-            GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", string.Format("You can share your next post in {0}.", ConvertSecondsToMinutes((float)(TOTAL_HOURS_BEFORE_REVIEW_ITEMS_IN_FREE - timeFromLastPosting))), "Ok", string.Empty, false, null, null);
+            GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", string.Format("You can share your next post in {0}.", ConvertSecondsToMinutes((float)(TOTAL_SECONDS_BEFORE_REVIEW_ITEMS_IN_FREE - timeFromLastPosting))), "Ok", string.Empty, false, null, null);
         }
 	}
 	
@@ -72,17 +72,17 @@ public class UIStoreEarnHandler : MonoBehaviour {
 	private void AdvertInternetAvailable() {
 		double totalSecondsFromLastAdvert = (DateTime.Now - DataManager.Instance.GameSettings.Get<DateTime>("StoreWatchAdvertDone", DateTime.Now.AddDays(-1))).TotalSeconds;
         
-        if(totalSecondsFromLastAdvert >= TOTAL_HOURS_BEFORE_REVIEW_ITEMS_IN_FREE) {
+        if(totalSecondsFromLastAdvert >= TOTAL_SECONDS_BEFORE_REVIEW_ITEMS_IN_FREE) {
             AdvertManager.Instance.ShowStoreAd( AdvertManager.InterstitialAdvertProvider.Random, OnWatchAdvertCompleted );
         } else {
-            GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", string.Format("You can watch another advert in {0}.", ConvertSecondsToMinutes((float)(TOTAL_HOURS_BEFORE_REVIEW_ITEMS_IN_FREE - totalSecondsFromLastAdvert))), "Ok", string.Empty, false, null, null);
+            GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", string.Format("You can watch another advert in {0}.", ConvertSecondsToMinutes((float)(TOTAL_SECONDS_BEFORE_REVIEW_ITEMS_IN_FREE - totalSecondsFromLastAdvert))), "Ok", string.Empty, false, null, null);
         }
 	}
 	
 	private void FBInviteInternetAvailable() {
         double totalSecondsFromLastInvite = (DateTime.Now - DataManager.Instance.GameSettings.Get<DateTime>("StoreInviteDone", DateTime.Now.AddDays(-1))).TotalSeconds;
         
-        if(totalSecondsFromLastInvite >= TOTAL_HOURS_BEFORE_REVIEW_ITEMS_IN_FREE) {
+        if(totalSecondsFromLastInvite >= TOTAL_SECONDS_BEFORE_REVIEW_ITEMS_IN_FREE) {
             if ( SignInManager.Instance.Facebook.IsSignedIn ) {
 				_facebook.AppRequestAsFriendSelector(OnFriendInvitationSucceeded);
 			} else {
@@ -90,7 +90,7 @@ public class UIStoreEarnHandler : MonoBehaviour {
 				SignInManager.Instance.Facebook.SignIn( OnFacebookSignInInviteSuccess, OnFacebookSignInFailed );
 			}
         } else {
-            GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", string.Format("You can invite friends in {0}.", ConvertSecondsToMinutes((float)(TOTAL_HOURS_BEFORE_REVIEW_ITEMS_IN_FREE - totalSecondsFromLastInvite))), "Ok", string.Empty, false, null, null);
+            GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", string.Format("You can invite friends in {0}.", ConvertSecondsToMinutes((float)(TOTAL_SECONDS_BEFORE_REVIEW_ITEMS_IN_FREE - totalSecondsFromLastInvite))), "Ok", string.Empty, false, null, null);
         }
 	}
 	
