@@ -170,6 +170,22 @@ public abstract class GameTest : IDisposable
         return (T)field.GetValue(target);
     }
 
+    protected static string Log(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
     protected static GameManager BootGame()
     {
         Host.SceneBuilder = Program.BuildScene;

@@ -183,12 +183,7 @@ public class LevelFlowTests : GameTest
 
         _endPlatform.SendMessage("OnTriggerEnter", GameManager.Instance.Player.collider);
         Assert.True(level.IsLevelCompleted);
-        System.IO.TextWriter console = System.Console.Out;
-        System.IO.StringWriter log = new System.IO.StringWriter();
-        System.Console.SetOut(log);
-        _endPlatform.SendMessage("OnTriggerEnter", GameManager.Instance.Player.collider);
-        System.Console.SetOut(console);
-        Assert.DoesNotContain("GA Design event", log.ToString());
+        Assert.DoesNotContain("GA Design event", Log(() => _endPlatform.SendMessage("OnTriggerEnter", GameManager.Instance.Player.collider)));
         Assert.Equal(33 * 100 + (180 - level.TimeElapsed) * 10, level.TotalPoints);
 
         UIEndLevelHandler screen = null;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -83,21 +82,14 @@ public class MenuTests : GameTest
     {
         BootToMainMenu();
         FB.SelectFriends("200", "300");
-        StringWriter log = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(log);
-        try
+        string log = Log(() =>
         {
             _menu.SocialShare();
             Host.Step();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        });
 
         Assert.True(FB.IsLoggedIn);
-        Assert.Contains("Facebook app request sent to 2 friends.", log.ToString());
+        Assert.Contains("Facebook app request sent to 2 friends.", log);
         Assert.False(IsLive("ActivityIndicator(Clone)"));
         Assert.Empty(Host.ScriptExceptions);
     }

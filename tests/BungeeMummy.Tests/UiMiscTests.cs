@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -503,21 +502,5 @@ public class UiMiscTests : GameTest
         string log = Log(() => screen.SendMessage("OnGUI"));
         Host.PressedButtons.Clear();
         return log;
-    }
-
-    private static string Log(Action action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return log.ToString();
     }
 }
